@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using Wpf.Reading.Controls;
+
+namespace Wpf.Reading
+{
+    public partial class PdfHostWindow : UserControl
+    {
+        public PdfHostWindow()
+        {
+            InitializeComponent();
+
+            // Full primary screen width and the height of a full-screen window's client area,
+            // truncated to whole pixels.
+            int width = (int)SystemParameters.PrimaryScreenWidth;
+            int height = (int)SystemParameters.FullPrimaryScreenHeight;
+            ControlHostElement.Child = new PdfViewHost(width, height);
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using Microsoft.SceReader;
+using Microsoft.SceReader.Messages;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Wpf.ViewModels
+{
+    public class PurchaseConfirmationVM : System.ComponentModel.INotifyPropertyChanged
+    {
+        private static PurchaseConfirmationVM _instance = null;
+        private System.ComponentModel.PropertyChangedEventHandler propertyChanged = null;
+        private string _subscriptionPlan;
+        private int _remainingFreeCredits;
+        private string _additionalNewspaperPrice;
+
+        public static PurchaseConfirmationVM Instance
+        {
+            get
+            {
+                // Created on first access; every later call returns that same object.
+                return (PurchaseConfirmationVM._instance != null) ? PurchaseConfirmationVM._instance : (PurchaseConfirmationVM._instance = new PurchaseConfirmationVM());
+            }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
+        {
+            add
+            {
+                // Lock-free add: swap in the combined delegate only if no other thread changed the
+                // field since it was read, otherwise retry with the newer value, so concurrent
+                // subscribers are never lost.
+                System.ComponentModel.PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
+                System.ComponentModel.PropertyChangedEventHandler propertyChangedEventHandler2;
+                do
+                {
+                    propertyChangedEventHandler2 = propertyChangedEventHandler;
+                    System.ComponentModel.PropertyChangedEventHandler value2 = (System.ComponentModel.PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
+                    propertyChangedEventHandler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.propertyChanged, value2, propertyChangedEventHandler2);
+                }
+                while (propertyChangedEventHandler != propertyChangedEventHandler2);
+            }
+            remove
+            {
+                // Same compare-and-retry loop as add, so a concurrent add or remove is not
+                // overwritten.
+                System.ComponentModel.PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
+                System.ComponentModel.PropertyChangedEventHandler propertyChangedEventHandler2;
+                do
+                {
+                    propertyChangedEventHandler2 = propertyChangedEventHandler;
+                    System.ComponentModel.PropertyChangedEventHandler value2 = (System.ComponentModel.PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
+                    propertyChangedEventHandler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.propertyChanged, value2, propertyChangedEventHandler2);
+                }
+                while (propertyChangedEventHandler != propertyChangedEventHandler2);
+            }
+        }
+
+        public string SubscriptionPlan
+        {
+            get
+            {
+                return _subscriptionPlan;
+            }
+            set
+            {
+                _subscriptionPlan = value;
+                // The setter has no equality check, so listeners are notified even when the same
+                // value is assigned again.
+                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, propertyChanged, o => SubscriptionPlan);
+            }
+        }
+
+        public int RemainingFreeCredits
+        {
+            get
+            {
+                return _remainingFreeCredits;
+            }
+            set
+            {
+                // Any int is stored as given; no range check is made here.
+                _remainingFreeCredits = value;
+                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, propertyChanged, o => RemainingFreeCredits);
+            }
+        }
+
+        public string AdditionalNewspaperPrice
+        {
+            get
+            {
+                return _additionalNewspaperPrice;
+            }
+            set
+            {
+                _additionalNewspaperPrice = value;
+                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, propertyChanged, o => AdditionalNewspaperPrice);
+            }
+        }
+
+        public RelayCommand ConfirmPurchaseCmd { get; private set; }
+
+        public RelayCommand CancelPurchaseCmd { get; private set; }
+
+        public PurchaseConfirmationVM()
+        {
+            // Confirm closes the subscription console first and then the purchase-remaining
+            // dialog, both with true.
+            ConfirmPurchaseCmd = new RelayCommand(() =>
+            {
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CloseDialogMsg(true, CloseDialogMsg.DialogType.NewSubscriptionConsole));
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CloseDialogMsg(true, CloseDialogMsg.DialogType.PurchaseRemaining));
+            });
+            // Cancel sends false and closes only the subscription console; the purchase-remaining
+            // dialog gets no message.
+            CancelPurchaseCmd = new RelayCommand(() =>
+            {
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CloseDialogMsg(false, CloseDialogMsg.DialogType.NewSubscriptionConsole));
+            });
+        }
+    }
+}
