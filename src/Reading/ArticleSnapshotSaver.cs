@@ -52,7 +52,7 @@ namespace Wpf.Reading
 
         private static string GetBigStoryString(BigStoryInfo storyInfo, int index)
         {
-            var storyString = string.Format("<Story index=\"{0}\" title=\"{1}\" lastColumnAvailableSpace=\"{2}\"/>", index, storyInfo.Title, storyInfo.LastColumnAvailableSpace);
+            var storyString = string.Format("<Story index=\"{0}\" title=\"{1}\" lastColumnAvailableSpace=\"{2}\"/>", index, storyInfo.Title.EncodeXml(), storyInfo.LastColumnAvailableSpace);
             // Format indices are out of order: {1} is the Story element and {2} is the column
             // count. For example: <Stories size="Big" totalColumns="3"><Story .../></Stories>.
             return string.Format("<Stories size=\"{0}\" totalColumns=\"{2}\">{1}</Stories>", StorySize.Big, storyString, storyInfo.NumberOfColumns);

@@ -17,7 +17,7 @@ namespace Wpf.Reading
     /// <summary>
     /// Article view rasterizer
     /// </summary>
-    public class ArticleViewRasterizer
+    public class ArticleViewRasterizer : AbstractViewRasterizer
     {
         /// <summary>
         /// The main thread runner
@@ -40,11 +40,6 @@ namespace Wpf.Reading
         private readonly HashSet<ArticleSnapshotId> _timedOutSnapshots = new HashSet<ArticleSnapshotId>();
 
         #region Article Generation Logic
-        /// <summary>
-        /// The work queue
-        /// </summary>
-        private readonly ArticleWorkQueue _workQueue;
-
         /// <summary>
         /// The big positioning context
         /// </summary>
@@ -128,7 +123,6 @@ namespace Wpf.Reading
             Messenger.Default.Register<StoptArticleSnapshotGenerationMsg>(this, msg => StopSnapshottingInArticleThread());
             Messenger.Default.Register<LoadImageInArticleThreadMsg>(this, LoadImageInThread);
 
-            _workQueue = new ArticleWorkQueue(this);
             _runner = new MainThreadRunner();
             _runner.SetTimer();
             _thread = new Thread(Go) { Name = "ArticleViewThread" };
@@ -152,7 +146,7 @@ namespace Wpf.Reading
                 Thread.Sleep(10);  // keep thread happy reponsive by cutting back on CPU
                 // Queued actions run before chunk work, so a break clears state before the next
                 // page or chunk starts, and chunks added in this pass can be taken at once.
-                _workQueue.ProcessWorkQueue();
+                WorkQueue.ProcessWorkQueue();
                 ProcessChunkQueues();
             }
         }
@@ -234,7 +228,7 @@ namespace Wpf.Reading
         /// Processes the action.
         /// </summary>
         /// <param name="actionToProcess">The action to process.</param>
-        public void ProcessAction(ThreadActions actionToProcess)
+        public override void ProcessAction(ThreadActions actionToProcess)
         {
             switch (actionToProcess.ActionType)
             {
@@ -483,11 +477,11 @@ namespace Wpf.Reading
 
             foreach (var chunk in horizontalChunks)
             {
-                _workQueue.DoWork(new ThreadActions(DoActionType.CreateHorizontalArticles, chunk));
+                WorkQueue.DoWork(new ThreadActions(DoActionType.CreateHorizontalArticles, chunk));
             }
             foreach (var chunk in verticalChunks)
             {
-                _workQueue.DoWork(new ThreadActions(DoActionType.CreateVerticalArticles, chunk));
+                WorkQueue.DoWork(new ThreadActions(DoActionType.CreateVerticalArticles, chunk));
             }
 
         }
@@ -497,7 +491,7 @@ namespace Wpf.Reading
         /// </summary>
         private void StopSnapshottingInArticleThread()
         {
-            _workQueue.DoWork(new ThreadActions(DoActionType.BreakArticleGeneration));
+            WorkQueue.DoWork(new ThreadActions(DoActionType.BreakArticleGeneration));
         }
 
         /// <summary>
@@ -907,7 +901,7 @@ namespace Wpf.Reading
         private void LoadImageInThread(LoadImageInArticleThreadMsg obj)
         {
             // Image actions run on the article thread, which owns the viewer's elements.
-            _workQueue.DoWork(new ThreadActions(DoActionType.InsertImage, obj.Action));
+            WorkQueue.DoWork(new ThreadActions(DoActionType.InsertImage, obj.Action));
         }
 
         /// <summary>

@@ -7,22 +7,8 @@ namespace Wpf.Reading {
     /// BottomNavigator
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    public class BottomNavigator : global::System.Windows.Controls.UserControl, 
+    public partial class BottomNavigator : global::System.Windows.Controls.UserControl, 
         global::System.Windows.Markup.IComponentConnector {
-        
-        internal global::System.Windows.Controls.Grid _ctrl;
-        
-        internal global::System.Windows.Controls.Grid _body;
-        
-        internal global::System.Windows.Controls.Grid _viewselector;
-        
-        internal global::System.Windows.Controls.Button _btn_pdfview;
-        
-        internal global::System.Windows.Controls.Button _btn_pdfsectionview;
-        
-        internal global::Wpf.Reading.SectionSelector sectionview_nav;
-        
-        private bool _contentLoaded;
         
         public double Height {
             get {
@@ -72,54 +58,12 @@ namespace Wpf.Reading {
             }
         }
         
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            global::System.Uri resourceLocater = new global::System.Uri("/Wpf;component/reading/bottomnavigator.xaml", global::System.UriKind.Relative);
-            
-            #line 1 "..\..\Reading\BottomNavigator.xaml"
-            global::System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
+        private void PdfViewClick(object sender, global::System.Windows.RoutedEventArgs e) {
+            global::GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new global::Microsoft.SceReader.Messages.ChangeSectionViewToMsg(global::Microsoft.SceReader.View.ViewManager.SectionView.BySection));
         }
         
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        internal global::System.Delegate _CreateDelegate(global::System.Type delegateType, string handler) {
-            return global::System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
-        void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this._ctrl = ((global::System.Windows.Controls.Grid)(target));
-            return;
-            case 2:
-            this._body = ((global::System.Windows.Controls.Grid)(target));
-            return;
-            case 3:
-            this._viewselector = ((global::System.Windows.Controls.Grid)(target));
-            return;
-            case 4:
-            this._btn_pdfview = ((global::System.Windows.Controls.Button)(target));
-            return;
-            case 5:
-            this._btn_pdfsectionview = ((global::System.Windows.Controls.Button)(target));
-            return;
-            case 6:
-            this.sectionview_nav = ((global::Wpf.Reading.SectionSelector)(target));
-            return;
-            }
-            this._contentLoaded = true;
+        private void SectionViewClick(object sender, global::System.Windows.RoutedEventArgs e) {
+            global::GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new global::Microsoft.SceReader.Messages.ChangeSectionViewToMsg(global::Microsoft.SceReader.View.ViewManager.SectionView.BySectionPdf));
         }
     }
 }

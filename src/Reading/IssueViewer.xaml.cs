@@ -13,8 +13,6 @@ using Microsoft.SceReader.Events;
 using Microsoft.SceReader.FlowDocumentGeneration;
 using Microsoft.SceReader.Messages;
 using Microsoft.SceReader.View;
-using Microsoft.SceReader.ViewModels;
-using SceReader;
 using Wpf.UI;
 
 namespace Wpf.Reading
@@ -51,6 +49,17 @@ namespace Wpf.Reading
 
 			ViewManager().IssueViewingHelperChanged += this._indexViewRasterizer.OnIssueViewingHelperChanged;
 			ViewManager().IssueViewingHelperChanged += this._articleViewRasterizer.OnIssueViewingHelperChanged;
+
+			// Only the section view for the screen's orientation shows.
+			IsVisibleChanged += (o, args) => ShowSectionViewForOrientation();
+			Messenger.Default.Register<ScreenOrientationChangedMsg>(this, msg => ShowSectionViewForOrientation());
+		}
+
+		private void ShowSectionViewForOrientation()
+		{
+			bool landscape = ContentDimensions.Instance.ScreenOrientation == ScreenOrientation.Landscape;
+			_sectionViewHorizontal.Visibility = landscape ? Visibility.Visible : Visibility.Collapsed;
+			_sectionViewVertical.Visibility = landscape ? Visibility.Collapsed : Visibility.Visible;
 		}
 
 		private void DoubleTapOnSectionView(DoubleTapMsg obj)

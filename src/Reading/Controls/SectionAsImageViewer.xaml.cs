@@ -195,7 +195,7 @@ namespace Wpf.Reading.Controls {
         private double GetWidth() { return !IsVertical ? ScreenDimensions_.Instance.HorizontalWidth : ScreenDimensions_.Instance.VerticalWidth; }
 
         private static UIElement GetSpinner() {
-            var spinner = new Controls.Spinner { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
+            var spinner = new Spinner { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
             return spinner;
         }
 

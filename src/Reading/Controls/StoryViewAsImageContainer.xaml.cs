@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight.Messaging;
 using Microsoft.SceReader;
 using Microsoft.SceReader.Messages;
 using Microsoft.SceReader.View;
-using Wpf.Common.Utils;
 using Wpf.Reading.Controls;
 using Wpf.ViewModels;
 
@@ -20,6 +19,16 @@ namespace Wpf.Reading.Controls
 		public StoryViewAsImageContainer()
 		{
 			InitializeComponent();
+			// Only the viewer for the screen's orientation shows, so taps and swipes reach it.
+			IsVisibleChanged += (o, args) => ShowViewerForOrientation();
+			Messenger.Default.Register<ScreenOrientationChangedMsg>(this, msg => ShowViewerForOrientation());
+		}
+
+		private void ShowViewerForOrientation()
+		{
+			bool landscape = ContentDimensions.Instance.ScreenOrientation == ScreenOrientation.Landscape;
+			_storyViewAsImageHorizontal.Visibility = landscape ? Visibility.Visible : Visibility.Collapsed;
+			_storyViewAsImageVertical.Visibility = landscape ? Visibility.Collapsed : Visibility.Visible;
 		}
 
 		/// <summary>

@@ -4,9 +4,9 @@ namespace Wpf.Reading
     using System.Threading;
 
     /// <summary>
-    /// Class that manages overflow articles
+    /// Queues the actions a rasterizer thread runs
     /// </summary>
-    public class ArticleWorkQueue
+    public class WorkQueue
     {
         /// <summary>
         /// The event handle
@@ -16,7 +16,7 @@ namespace Wpf.Reading
         /// <summary>
         /// The rasterizer
         /// </summary>
-        private readonly ArticleViewRasterizer _rasterizer;
+        private readonly AbstractViewRasterizer _rasterizer;
 
         /// <summary>
         /// The work queue
@@ -24,10 +24,10 @@ namespace Wpf.Reading
         private readonly Queue<ThreadActions> _workQueue;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ArticleWorkQueue"/> class.
+        /// Initializes a new instance of the <see cref="WorkQueue"/> class.
         /// </summary>
         /// <param name="rasterizer">The rasterizer.</param>
-        public ArticleWorkQueue(ArticleViewRasterizer rasterizer)
+        public WorkQueue(AbstractViewRasterizer rasterizer)
         {
             _rasterizer = rasterizer;
             _eventHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
