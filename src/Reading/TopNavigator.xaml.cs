@@ -105,5 +105,25 @@ namespace Wpf.Reading
             // A null title formats to an empty string.
             this.IssueTitle.Text = string.Format("{0}", title);
         }
+
+        private void ShowMyLibraryClick(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Send(new SwitchToMyLibraryMsg());
+        }
+
+        private void MinimizeAppClick(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Send(new MimimizeApplicationMsg());
+        }
+
+        private void CloseAppClick(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Send(new CloseApplicationMsg());
+        }
+
+        private void CloseArticleClick(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Send(new CloseArticleMsg());
+        }
     }
 }

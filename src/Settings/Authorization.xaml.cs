@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.SceReader.Messages;
+using Wpf.ViewModels;
 
 namespace Wpf.Settings
 {
@@ -16,6 +17,15 @@ namespace Wpf.Settings
             Messenger.Default.Register<DoRegistrationMsg>(
                 this, 
                 a => new BrowserControl(url).ShowDialog());
+        }
+
+        /// <summary>
+        /// RelayCommand does not requery by itself, so the sign-in button is re-enabled here as
+        /// the boxes fill.
+        /// </summary>
+        private void CredentialsChanged(object sender, TextChangedEventArgs e)
+        {
+            VMLocator.Instance.AuthorizationDataVM.AutorizeCmd.RaiseCanExecuteChanged();
         }
     }
 }

@@ -5,8 +5,6 @@ namespace Wpf.Settings
 
     using Microsoft.SceReader;
 
-    using ViewModels.Reading;
-
     /// <summary>
     /// Interaction logic for FontSize.xaml
     /// </summary>

@@ -18,7 +18,7 @@ namespace Wpf.ViewModels
     string _machineName;
     bool _isTrialAccount;
 
-    PressReaderAdapter _adapter;
+    AlvaLinAdapter _adapter;
 
     /// <summary>
     /// The shared instance is created on first read. The public constructor still allows separate
@@ -120,7 +120,7 @@ namespace Wpf.ViewModels
     /// Init must run before any command executes, because every command except Register uses
     /// _adapter.
     /// </summary>
-    public void Init(PressReaderAdapter adapter)
+    public void Init(AlvaLinAdapter adapter)
     {
       _adapter = adapter;
     }
