@@ -174,7 +174,7 @@ namespace Wpf.ImageWall
                 case Key.Return:
                     if (CurrSelectedIndex != -1)
                     {
-                        Newspaper selectedNp = txtNamesListBox.SelectedItem as Newspaper;
+                        NewspaperVM selectedNp = txtNamesListBox.SelectedItem as NewspaperVM;
                         if (selectedNp != null) OpenSelectedIssue(selectedNp.Cid);
                     }
                     break;

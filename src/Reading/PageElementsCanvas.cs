@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.SceReader;
-using Microsoft.SceReader.Position;
 using System.Linq;
 using System.Collections;
 using Wpf.UI;

@@ -6,7 +6,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Microsoft.SceReader;
 using Microsoft.SceReader.Data;
 using Microsoft.SceReader.Messages;
-using Microsoft.SceReader.ServiceProvider;
+using static Microsoft.SceReader.ServiceProvider;
 using System;
 
 namespace Wpf.Reading

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using Microsoft.SceReader.Data;
-using Microsoft.SceReader.Position;
 using Microsoft.SceReader.Messages;
 using GalaSoft.MvvmLight.Messaging;
 using Wpf.Interop;

@@ -9,10 +9,8 @@ using Microsoft.SceReader;
 using Microsoft.SceReader.Controls;
 using Microsoft.SceReader.Data;
 using Microsoft.SceReader.Messages;
-using Microsoft.SceReader.Properties;
-using Microsoft.SceReader.ServiceProvider;
+using static Microsoft.SceReader.ServiceProvider;
 using Microsoft.SceReader.SnapshotReadiness;
-using Microsoft.SceReader.View;
 using Wpf.Reading;
 
 namespace Wpf.UI

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Microsoft.SceReader.Data;
-using Microsoft.SceReader.Globalization;
 using Microsoft.SceReader.Newspapers;
 
 namespace Wpf.ViewModels

@@ -14,7 +14,6 @@ using Microsoft.SceReader;
 using Microsoft.SceReader.Messages;
 using Microsoft.SceReader.Newspapers;
 using Wpf.ImageWall.Thumbs;
-using WpfWallpaper.Wall;
 
 namespace Wpf.ViewModels
 {

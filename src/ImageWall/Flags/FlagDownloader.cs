@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Microsoft.SceReader.Newspapers;
 
 namespace Wpf.ImageWall.Flags
 {
   /// <summary>
-  /// Builds image addresses for country flags.
+  /// Downloads the country flag images.
   /// </summary>
   class FlagDownloader
   {
@@ -26,14 +27,35 @@ namespace Wpf.ImageWall.Flags
 
     public void UpdateAllFlags()
     {
+      Directory.CreateDirectory(_flagsPath);
+      DownloadFlagThumbnails();
     }
 
+    /// <summary>
+    /// Downloads run one after another on the shared WebClient. A failed flag is skipped
+    /// silently.
+    /// </summary>
     private void DownloadFlagThumbnails()
     {
+      foreach (var country in _countries)
+      {
+        LoadThumbnail(country);
+      }
     }
 
     private void LoadThumbnail(Country country)
     {
+      // The file name is the one IsoCodeToFlagLocationConverter looks for.
+      var filename = Path.Combine(_flagsPath, String.Format("{0}.png", country.IsoCode));
+
+      var uri = GetThumbUri(country.IsoCode, 32);
+      try
+      {
+        _webClient.DownloadFile(uri, filename);
+      }
+      catch (Exception)
+      {
+      }
     }
 
     public Uri GetThumbUri(string cid, int size)
