@@ -262,7 +262,10 @@ namespace Microsoft.SceReader.Messages
     {
         public ImageIsReadyMsg(string localPath)
         {
+            LocalPath = localPath;
         }
+
+        public string LocalPath { get; }
     }
 
     public class DownloadImageMsg : IEquatable<DownloadImageMsg>
