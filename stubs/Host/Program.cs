@@ -17,6 +17,9 @@ namespace Host
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var app = new Application();
             var adapter = new AlvaLinAdapter(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AlvaLin"));
+            // The engine's PDF view: a blank native window (no PDF is rendered here), hidden until PdfViewHost makes it its child.
+            var pdfView = new HwndSource(new HwndSourceParameters("PDF view") { WindowStyle = 0 });
+            adapter.PdfWinHandle = pdfView.Handle.ToInt32();
             var view = new MainWindow(adapter);
             adapter.OnLibraryChanged = view.OnLibraryChanged;
             adapter.OnGotIssueDates = view.OnGotIssueDates;
@@ -27,6 +30,7 @@ namespace Host
             var window = new Window { Title = "AlvaLin", Content = view, WindowState = WindowState.Maximized };
             window.SourceInitialized += (sender, args) => view.SetHwnd(new WindowInteropHelper(window).Handle);
             app.Run(window);
+            GC.KeepAlive(pdfView);
         }
     }
 }
