@@ -53,6 +53,17 @@ namespace Wpf.Reading
 			// Only the section view for the screen's orientation shows.
 			IsVisibleChanged += (o, args) => ShowSectionViewForOrientation();
 			Messenger.Default.Register<ScreenOrientationChangedMsg>(this, msg => ShowSectionViewForOrientation());
+
+			// DataFeedVM's Sections and Section are static, which a binding reads only once, so its
+			// instance PropertyChanged hands them to both section views here.
+			((DataFeedVM)DataContext).PropertyChanged += (o, args) =>
+			{
+				foreach (var sectionView in new[] { _sectionViewHorizontal, _sectionViewVertical })
+				{
+					sectionView.Sections = DataFeedVM.Sections;
+					sectionView.Section = DataFeedVM.Section;
+				}
+			};
 		}
 
 		private void ShowSectionViewForOrientation()

@@ -100,6 +100,7 @@ namespace Microsoft.SceReader.View
             ActiveStory = story;
             ArticleGenerationGuid = Guid.NewGuid();
             NavigatedToStory?.Invoke(this, new NavigatedToStoryEventArgs());
+            Messenger.Default.Send(new ShowCloseStoryButtonMsg(true));
 
             List<NdStory> stories;
             lock (story.Section.Stories)
