@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.SceReader;
+using Microsoft.SceReader.Converters;
 using Microsoft.SceReader.Data;
+using Microsoft.SceReader.Newspapers;
 using Wpf.Reading;
+using Wpf.Reading.Controls;
 using Xunit;
 
 namespace Wpf.Tests
@@ -15,6 +18,25 @@ namespace Wpf.Tests
         {
             var story = new NdStory(null, storyIndex, Guid.NewGuid(), "Story", "", "", "", "0101", new ImageData[0]);
             return new Chunk(new[] { story }, StorySize.Big, FontSizes.Medium, Guid.Empty, Chunk.ChunkOrder.FromCenter);
+        }
+
+        [Fact]
+        public void TopStoryWithoutCidFindsItsNewspaperByTheBylineTitle()
+        {
+            // MainWindow's top-stories feed as TopStoryPresenter reads it; the article view's issue button
+            // (ArticleAsImageViewer.ButtonExecute) for a story without a cid.
+            var reader = new TopStoriesReader(new[] { "http://www.newsfeed.example/services/rssnews.ashx?topstories&ccode=us" });
+            reader.ReadSections();
+            reader.ReadSectionStoriesFromRss(0);
+            var story = reader.Sections[0].Stories.Single(s => s.Cid == null);
+
+            var issue = new IssueData(story, string.Empty);
+
+            var factory = new NewspaperFactory();
+            factory.CreateNdRegistry(AppDomain.CurrentDomain.BaseDirectory);
+            Assert.Equal("Evening Courier", issue.Title);
+            Assert.Equal("Mon, 14 Dec 2026 08:30:00 GMT", issue.Date);
+            Assert.Equal("0102", factory.NdRegistry.GetAll().FirstAndOnly(n => n.Title == issue.Title).Cid);
         }
 
         [Fact]

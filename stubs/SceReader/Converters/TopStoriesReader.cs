@@ -1,8 +1,9 @@
 // Stand-in for the Microsoft.SceReader framework: top stories from RSS feeds, one section per feed, and the cache of the fetched feeds.
 //
 // Each feed is RSS 2.0: <rss><channel><title>Section title</title><item>...</item>...</channel></rss>; an item has
-// <title>, <description> (the story text), <pubDate>, optionally <guid> (a GUID, else one is made up) and <cid> (the
-// four-digit cid of the newspaper the story comes from).
+// <title>, <description> (the story text), <pubDate>, optionally <guid> (a GUID, else one is made up), <cid> (the
+// four-digit cid of the newspaper the story comes from) and <source> (that newspaper's title, which with the pubDate
+// makes the story's byline "<source> - <pubDate>"; no source gives an empty byline).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,12 +76,18 @@ namespace Microsoft.SceReader.Converters
             var items = XDocument.Load(RssCache.FeedPath(sectionIndex)).Root.Element("channel").Elements("item");
             var stories = items.Select((item, i) => new NdStory(section, sectionIndex * StoryIndexStride + i, StoryGuid(item),
                                                                 (string)item.Element("title"), (string)item.Element("description"),
-                                                                null, (string)item.Element("pubDate"), (string)item.Element("cid"),
+                                                                Byline(item), (string)item.Element("pubDate"), (string)item.Element("cid"),
                                                                 new ImageData[0])).ToList();
             lock (section.Stories)
             {
                 section.Stories.AddRange(stories);
             }
+        }
+
+        private static string Byline(XElement item)
+        {
+            var source = (string)item.Element("source");
+            return source == null ? string.Empty : string.Format("{0} - {1}", source, (string)item.Element("pubDate"));
         }
 
         private static Guid StoryGuid(XElement item)
