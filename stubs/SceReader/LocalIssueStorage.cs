@@ -109,7 +109,7 @@ namespace Microsoft.SceReader
             return string.Format("{0}_{1}_", (int)snapshotId.ViewType, snapshotId.SectionIndex);
         }
 
-        private static BitmapImage LoadBitmap(string path)
+        internal static BitmapImage LoadBitmap(string path)
         {
             var bitmap = new BitmapImage();
             bitmap.BeginInit();

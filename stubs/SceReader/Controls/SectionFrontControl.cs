@@ -1,11 +1,13 @@
-// Stand-in for the Microsoft.SceReader framework: a section's front for the section view, drawn plainly: the section title and its stories' titles in a grid.
+// Stand-in for the Microsoft.SceReader framework: a section's front for the section view, drawn plainly: the section title and its stories' titles in a grid, with the lead story's picture.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using GalaSoft.MvvmLight.Messaging;
 using Microsoft.SceReader.Data;
+using Microsoft.SceReader.Helpers;
 using Microsoft.SceReader.Messages;
 using Microsoft.SceReader.SnapshotReadiness;
 
@@ -13,7 +15,8 @@ namespace Microsoft.SceReader.Controls
 {
     /// <summary>
     /// After SetSection, the next completed layout pass tells the issue's IndexViewReadinessEvents that the control
-    /// can be saved. CalculateStoriesPosition hands the stories' cells to the issue's StoryPositionResolver.
+    /// can be saved; when pictures are requested and the lead (first) story has one, only once the picture, or word that
+    /// none came, is in. CalculateStoriesPosition hands the stories' cells to the issue's StoryPositionResolver.
     /// </summary>
     public class SectionFrontControl : FrameworkElement
     {
@@ -26,9 +29,18 @@ namespace Microsoft.SceReader.Controls
         public bool IsVertical_ { get; set; }
 
         /// <summary>
-        /// A Wpf.UI.ImageRequestBehaviour: whether pictures are requested. This stand-in draws none.
+        /// A Wpf.UI.ImageRequestBehaviour: whether pictures are requested, Off (0) or Enqueue.
         /// </summary>
         public object ImageRequestBehaviour { get; set; }
+
+        /// <summary>
+        /// The control set up last; a picture that comes for an earlier one, since dropped, starts no snapshot.
+        /// </summary>
+        private static SectionFrontControl _current;
+
+        private ImageSource _leadPicture;
+        private bool _waitingForPicture;
+        private bool _laidOut;
 
         public ViewType ViewType
         {
@@ -46,6 +58,29 @@ namespace Microsoft.SceReader.Controls
         {
             Section = section;
             LayoutUpdated += OnLayoutUpdated;
+            _current = this;
+            NdStory lead;
+            lock (section.Stories)
+            {
+                lead = section.Stories.FirstOrDefault();
+            }
+            if (Convert.ToInt32(ImageRequestBehaviour) != 0 && lead != null && lead.ImageReferenceCollection.Count > 0)
+            {
+                _waitingForPicture = true;
+                StoryPicture.Request(lead, 0, 0, action => Messenger.Default.Send(new LoadImageInIndexThreadMsg(action)), ShowLeadPicture);
+            }
+        }
+
+        private void ShowLeadPicture(ImageSource picture)
+        {
+            _leadPicture = picture;
+            _waitingForPicture = false;
+            if (_laidOut && _current == this)
+            {
+                InvalidateVisual();
+                UpdateLayout();
+                ServiceProvider.ViewManager.IssueViewingHelper.IndexViewReadinessEvents.FireReadyToTakeSnapshot();
+            }
         }
 
         /// <summary>
@@ -68,7 +103,16 @@ namespace Microsoft.SceReader.Controls
             drawingContext.DrawText(CreateText(Section.Title, 32, RenderSize.Width - 2 * CellPadding, HeaderHeight - CellPadding),
                                     new Point(CellPadding, CellPadding));
             var border = new Pen(Brushes.LightGray, 1);
-            foreach (var cell in GetStoryCells())
+            var cells = GetStoryCells();
+            if (_leadPicture != null && cells.Count > 0)
+            {
+                // Below the lead story's title, in the lower half of its cell, its shape kept.
+                var area = cells[0].Value;
+                double scale = Math.Min((area.Width - 2 * CellPadding) / _leadPicture.Width, (area.Height / 2 - CellPadding) / _leadPicture.Height);
+                drawingContext.DrawImage(_leadPicture, new Rect(area.Left + CellPadding, area.Top + area.Height / 2,
+                                                                _leadPicture.Width * scale, _leadPicture.Height * scale));
+            }
+            foreach (var cell in cells)
             {
                 drawingContext.DrawRectangle(null, border, cell.Value);
                 drawingContext.DrawText(CreateText(cell.Key.Title, 20, cell.Value.Width - 2 * CellPadding, cell.Value.Height - 2 * CellPadding),
@@ -79,6 +123,11 @@ namespace Microsoft.SceReader.Controls
         private void OnLayoutUpdated(object sender, EventArgs e)
         {
             LayoutUpdated -= OnLayoutUpdated;
+            _laidOut = true;
+            if (_waitingForPicture)
+            {
+                return;
+            }
             ServiceProvider.ViewManager.IssueViewingHelper.IndexViewReadinessEvents.FireReadyToTakeSnapshot();
         }
 

@@ -14,7 +14,7 @@
 //     </section>
 //   </issue>
 // Sections are indexed in document order from 0, stories across the whole issue from 0. The story's page attribute is the
-// page it is printed on; the converter does not read it (the host reports it in ArticleInfo.PageIndex).
+// page it is printed on, whose image its pictures are cut from.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -68,7 +68,8 @@ namespace Microsoft.SceReader.Converters
                     }
                     var story = new NdStory(section, stories.Count, new Guid(storyNode.GetAttribute("guid", "")),
                                             Text(storyNode, "title"), Text(storyNode, "text"), Text(storyNode, "byline"),
-                                            Text(storyNode, "pubDate"), null, images);
+                                            Text(storyNode, "pubDate"), null, images)
+                        { Page = int.Parse(storyNode.GetAttribute("page", ""), CultureInfo.InvariantCulture) };
                     section.Stories.Add(story);
                     stories.Add(story);
                     guidStore.Add(story.Guid, story);

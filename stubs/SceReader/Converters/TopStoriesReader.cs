@@ -3,7 +3,8 @@
 // Each feed is RSS 2.0: <rss><channel><title>Section title</title><item>...</item>...</channel></rss>; an item has
 // <title>, <description> (the story text), <pubDate>, optionally <guid> (a GUID, else one is made up), <cid> (the
 // four-digit cid of the newspaper the story comes from) and <source> (that newspaper's title, which with the pubDate
-// makes the story's byline "<source> - <pubDate>"; no source gives an empty byline).
+// makes the story's byline "<source> - <pubDate>"; no source gives an empty byline) and <enclosure url="..."
+// type="image/..."/> (the story's picture).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,7 +78,7 @@ namespace Microsoft.SceReader.Converters
             var stories = items.Select((item, i) => new NdStory(section, sectionIndex * StoryIndexStride + i, StoryGuid(item),
                                                                 (string)item.Element("title"), (string)item.Element("description"),
                                                                 Byline(item), (string)item.Element("pubDate"), (string)item.Element("cid"),
-                                                                new ImageData[0])).ToList();
+                                                                Pictures(item))).ToList();
             lock (section.Stories)
             {
                 section.Stories.AddRange(stories);
@@ -88,6 +89,15 @@ namespace Microsoft.SceReader.Converters
         {
             var source = (string)item.Element("source");
             return source == null ? string.Empty : string.Format("{0} - {1}", source, (string)item.Element("pubDate"));
+        }
+
+        /// <summary>
+        /// A feed gives no picture size, so the picture is laid out 4:3.
+        /// </summary>
+        private static IEnumerable<ImageData> Pictures(XElement item)
+        {
+            return item.Elements("enclosure").Where(enclosure => ((string)enclosure.Attribute("type") ?? "").StartsWith("image/"))
+                       .Select(enclosure => new ImageData(0, 0, 4, 3) { Url = (string)enclosure.Attribute("url") });
         }
 
         private static Guid StoryGuid(XElement item)

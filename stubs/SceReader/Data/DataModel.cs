@@ -116,6 +116,11 @@ namespace Microsoft.SceReader.Data
         public string PubDate { get; }
         public Section Section { get; }
         public ICollection ImageReferenceCollection { get; }
+
+        /// <summary>
+        /// The page the story is printed on, from which its pictures are cut.
+        /// </summary>
+        internal int Page { get; set; }
     }
 
     public class StoryCollection : List<NdStory>
@@ -143,5 +148,10 @@ namespace Microsoft.SceReader.Data
         public double Y { get; }
         public double Width { get; }
         public double Height { get; }
+
+        /// <summary>
+        /// Set for a picture from the web (a feed item's enclosure) rather than a rectangle of the story's page.
+        /// </summary>
+        internal string Url { get; set; }
     }
 }

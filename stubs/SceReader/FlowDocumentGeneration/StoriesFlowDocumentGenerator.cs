@@ -1,10 +1,14 @@
-// Stand-in for the Microsoft.SceReader framework: plain story flow documents for the article view (title and text paragraphs in columns).
+// Stand-in for the Microsoft.SceReader framework: plain story flow documents for the article view (title, a big story's picture and text paragraphs in columns).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
+using GalaSoft.MvvmLight.Messaging;
 using Microsoft.SceReader.Data;
+using Microsoft.SceReader.Helpers;
 using Microsoft.SceReader.Messages;
 using Microsoft.SceReader.SnapshotReadiness;
 using DocumentSection = System.Windows.Documents.Section;
@@ -61,7 +65,7 @@ namespace Microsoft.SceReader.FlowDocumentGeneration
     /// <summary>
     /// Documents have the orientation's column width and the gap; a page as wide as GetContentWidth and as high as
     /// the story viewer holds a page's columns. A story's columns are counted by paginating it one column to a page.
-    /// The documents show no pictures.
+    /// A big story shows its first picture below its title, column-wide, in a frame laid out before the picture comes.
     /// </summary>
     public class StoriesFlowDocumentGenerator
     {
@@ -108,18 +112,33 @@ namespace Microsoft.SceReader.FlowDocumentGeneration
         }
 
         /// <summary>
-        /// Records the story's columns in bigContext. As the document holds no picture, the snapshot being made
-        /// (the viewer's current one) is marked as not waiting for an image.
+        /// Records the story's columns in bigContext. A story with a picture keeps the snapshot being made (the viewer's
+        /// current one) waiting until the picture, or word that none came, is in its document; the others are marked as
+        /// not waiting for an image.
         /// </summary>
         public FlowDocument GetBigStoryFlowDocument(NdStory bigStory, BigStoriesPositioningContext bigContext)
         {
             double lastColumnAvailableSpace;
-            int columns = CountColumns(bigStory, out lastColumnAvailableSpace);
+            int columns = CountColumns(CreateStoryBlock(bigStory, CreatePicture(bigStory)), out lastColumnAvailableSpace);
             bigContext.SetStory(bigStory.Index, columns, lastColumnAvailableSpace);
-            ServiceProvider.ViewManager.IssueViewingHelper.ArticleViewReadinessEvents.SetImagePresent(_getSnapshotId(), false);
 
+            var picture = CreatePicture(bigStory);
             var document = CreateDocument();
-            document.Blocks.Add(CreateStoryBlock(bigStory));
+            document.Blocks.Add(CreateStoryBlock(bigStory, picture));
+            var readinessEvents = ServiceProvider.ViewManager.IssueViewingHelper.ArticleViewReadinessEvents;
+            var id = _getSnapshotId();
+            readinessEvents.SetImagePresent(id, picture != null);
+            if (picture != null)
+            {
+                StoryPicture.Request(bigStory, (int)picture.Width, (int)picture.Height,
+                                     action => Messenger.Default.Send(new LoadImageInArticleThreadMsg(action)),
+                                     source =>
+                                         {
+                                             picture.Source = source;
+                                             picture.UpdateLayout();
+                                             readinessEvents.SetImagePresent(id, false);
+                                         });
+            }
             return document;
         }
 
@@ -132,18 +151,18 @@ namespace Microsoft.SceReader.FlowDocumentGeneration
             foreach (var story in chunk)
             {
                 double lastColumnAvailableSpace;
-                smallContext.AddStory(story.Index, CountColumns(story, out lastColumnAvailableSpace));
-                var block = CreateStoryBlock(story);
+                smallContext.AddStory(story.Index, CountColumns(CreateStoryBlock(story, null), out lastColumnAvailableSpace));
+                var block = CreateStoryBlock(story, null);
                 block.BreakColumnBefore = document.Blocks.Count > 0;
                 document.Blocks.Add(block);
             }
             return document;
         }
 
-        private int CountColumns(NdStory story, out double lastColumnAvailableSpace)
+        private int CountColumns(DocumentSection storyBlock, out double lastColumnAvailableSpace)
         {
             var document = CreateDocument();
-            document.Blocks.Add(CreateStoryBlock(story));
+            document.Blocks.Add(storyBlock);
             var paginator = ((IDocumentPaginatorSource)document).DocumentPaginator;
             paginator.PageSize = new Size(ColumnWidth, ColumnHeight);
             paginator.ComputePageCount();
@@ -164,10 +183,23 @@ namespace Microsoft.SceReader.FlowDocumentGeneration
                 };
         }
 
-        private DocumentSection CreateStoryBlock(NdStory story)
+        /// <summary>
+        /// The frame of the story's first picture, null for a story without one.
+        /// </summary>
+        private Image CreatePicture(NdStory story)
+        {
+            var data = story.ImageReferenceCollection.Cast<ImageData>().FirstOrDefault();
+            return data == null ? null : new Image { Width = ColumnWidth, Height = ColumnWidth * data.Height / data.Width, Stretch = Stretch.Uniform };
+        }
+
+        private DocumentSection CreateStoryBlock(NdStory story, Image picture)
         {
             var block = new DocumentSection();
             block.Blocks.Add(new Paragraph(new Run(story.Title)) { FontSize = 1.5 * _styleProvider.TextSize, FontWeight = FontWeights.Bold });
+            if (picture != null)
+            {
+                block.Blocks.Add(new BlockUIContainer(picture));
+            }
             foreach (var text in (story.Text ?? string.Empty).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 block.Blocks.Add(new Paragraph(new Run(text.Trim())));
