@@ -2,8 +2,8 @@
 //
 // Each feed is RSS 2.0: <rss><channel><title>Section title</title><item>...</item>...</channel></rss>; an item has
 // <title>, <description> (the story text), <pubDate>, optionally <guid> (a GUID, else one is made up), <cid> (the
-// four-digit cid of the newspaper the story comes from) and <source> (that newspaper's title, which with the pubDate
-// makes the story's byline "<source> - <pubDate>"; no source gives an empty byline) and <enclosure url="..."
+// four-digit cid of the newspaper the story comes from), <source> (that newspaper's title, which with the pubDate makes
+// the story's byline "<source> - <pubDate>"; no source gives an empty byline) and <enclosure url="..."
 // type="image/..."/> (the story's picture).
 using System;
 using System.Collections.Generic;
