@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using GalaSoft.MvvmLight.Messaging;
+using Microsoft.SceReader.Messages;
 using Wpf.Reading.Controls;
 
 namespace Wpf.Reading
@@ -15,6 +17,15 @@ namespace Wpf.Reading
             int width = (int)SystemParameters.PrimaryScreenWidth;
             int height = (int)SystemParameters.FullPrimaryScreenHeight;
             ControlHostElement.Child = new PdfViewHost(width, height);
+
+            // The PDF window sits between the visible control bars.
+            Messenger.Default.Register<VisibleAreaChangedMsg>(this, msg =>
+            {
+                Margin = msg.TopBarMargin;
+                var pdfView = (PdfViewHost)ControlHostElement.Child;
+                pdfView.Width = msg.VisibleArea.Width;
+                pdfView.Height = msg.VisibleArea.Height;
+            });
         }
     }
 }

@@ -225,7 +225,12 @@ namespace Microsoft.SceReader.Messages
     {
         public VisibleAreaChangedMsg(Thickness topBarMargin, Size visibleArea)
         {
+            TopBarMargin = topBarMargin;
+            VisibleArea = visibleArea;
         }
+
+        public Thickness TopBarMargin { get; }
+        public Size VisibleArea { get; }
     }
 
     public class ShowCloseStoryButtonMsg
