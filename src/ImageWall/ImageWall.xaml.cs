@@ -174,7 +174,7 @@ namespace Wpf.ImageWall
       }
       else
       {
-        TapInBlankArea(this, new EventArgs());
+        TapInBlankArea?.Invoke(this, new EventArgs());
       }
     }
 
@@ -215,6 +215,8 @@ namespace Wpf.ImageWall
       // Hot spots are cleared together with the children so that a tap cannot resolve to a tile
       // from the previous layout.
       _hotSpotMap.Clear();
+      // The wall length is measured again from the new layout's cells.
+      _wallLen = 0;
 
       IEnumerable<WallCell> cells = GetCells();
 

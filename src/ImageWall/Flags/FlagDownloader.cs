@@ -10,7 +10,7 @@ namespace Wpf.ImageWall.Flags
   /// </summary>
   class FlagDownloader
   {
-    private const string DIRECT_THUMB_URI_FORMAT = "http://cache-styles.example/res/v520/images/flags/countries/32/{0}.png";
+    private const string DIRECT_THUMB_URI_FORMAT = "http://cache-styles.example/res/v520/images/flags/countries/{1}/{0}.png";
 
     private readonly string _thumbnailPath;
 
