@@ -15,24 +15,23 @@ namespace Wpf.Images
         private const string THUMB_FILE_TEMPLATE = @"{0}_{1}.jpg";
 
         private readonly string _imagesPath;
-        private readonly WebImageDownloader _webImageDownloader;
 
         public ImageCache()
         {
             WallThumbnailFileManager thumbNailFileManager = VMLocator.Instance.ThumbNailFileManager;
             _imagesPath = thumbNailFileManager.ImagesPath;
-            _webImageDownloader = new WebImageDownloader();
         }
 
         /// <summary>
         /// Returns null when the thumbnail isn't cached yet; the download then runs and invokes
-        /// callback, so callers must handle a null result.
+        /// callback, so callers must handle a null result. Each download gets its own downloader,
+        /// which keeps that download's path and callback.
         /// </summary>
         public BitmapSource ReadSmallImage(string cid, Action callback)
         {
             BitmapImage image = GetSmall(cid);
             if (image == null)
-                _webImageDownloader.DownloadImage(GetThumbPath(cid, 110), GetUri(cid, 110), callback);
+                new WebImageDownloader().DownloadImage(GetThumbPath(cid, 110), GetUri(cid, 110), callback);
             return image;
         }
 
@@ -89,9 +88,8 @@ namespace Wpf.Images
 
         public static string GetCidFromFilename(string filename)
         {
-            // Takes the first four characters, so it only yields the whole cid when cids are four
-            // characters long; shorter names throw.
-            return Path.GetFileNameWithoutExtension(filename).Substring(0, 4);
+            // The cid is the part of the name before its first underscore: "0101_110.jpg" gives "0101".
+            return Path.GetFileNameWithoutExtension(filename).Split('_')[0];
         }
     }
 }
