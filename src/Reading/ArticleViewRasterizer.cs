@@ -125,7 +125,7 @@ namespace Wpf.Reading
 
             _runner = new MainThreadRunner();
             _runner.SetTimer();
-            _thread = new Thread(Go) { Name = "ArticleViewThread" };
+            _thread = new Thread(Go) { Name = "ArticleViewThread", IsBackground = true };
             // WPF elements need an STA thread, and the story viewer is created and rendered on
             // this thread.
             _thread.SetApartmentState(ApartmentState.STA);

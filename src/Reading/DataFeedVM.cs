@@ -123,9 +123,13 @@ namespace Wpf.Reading
     {
       SceReaderSettings.LocalCacheFolder = Path.Combine(ContentDimensions.Instance.BasePath, @"cache");
 
+      // Removed first, so that initializing again for another issue leaves one handler of each.
+      ViewManager.NavigatedToStory -= ViewManagerNavigatedToStory;
       ViewManager.NavigatedToStory += ViewManagerNavigatedToStory;
+      ViewManager.NavigatedToSection -= ViewManagerNavigatedToSection;
       ViewManager.NavigatedToSection += ViewManagerNavigatedToSection;
       // Closing an article returns to whichever section is active when the message arrives.
+      Messenger.Default.Unregister<CloseArticleMsg>(this);
       Messenger.Default.Register<CloseArticleMsg>(this, msg => ViewManager.NavigationCommands.NavigateToSectionCommand.Execute(ViewManager.ActiveSection));
     }
 
