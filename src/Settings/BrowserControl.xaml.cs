@@ -24,7 +24,6 @@ namespace Wpf.Settings
         /// </summary>
         public bool? ShowDialog()
         {
-            Visibility = Visibility.Visible;
             _browser.Navigate(_url);
             return base.ShowDialog();
         }
