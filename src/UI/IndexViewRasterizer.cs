@@ -58,7 +58,8 @@ namespace Wpf.UI
 
             _thread = new Thread(Go)
                 {
-                    Name="IndexViewThread"
+                    Name="IndexViewThread",
+                    IsBackground = true
                 };
             // WPF controls need an STA thread, and SectionFrontControl is created and laid out on
             // this one.
@@ -131,9 +132,9 @@ namespace Wpf.UI
         {
             lock (SectionQueues[viewType])
             {
-                // A break can empty the queue while a snapshot is in flight, so the head is
-                // removed only if one is still there.
-                if (SectionQueues[viewType].Count > 0)
+                // A break can empty or refill the queue while a snapshot is in flight, so the head
+                // is removed only if it is still the section just saved.
+                if (SectionQueues[viewType].Count > 0 && SectionQueues[viewType].Peek().Section == _sectionFrontControl.Section)
                 {
                     SectionQueues[viewType].Dequeue();
                 }
@@ -307,8 +308,9 @@ namespace Wpf.UI
 
         private void FinishSnapshot()
         {
-            SectionImageRequestBehaviourPair sectionImageRequestBehaviourPair = SectionQueues[_sectionFrontControl.ViewType].Peek();
-            _localImageStorage = new LocalIssueStorage(sectionImageRequestBehaviourPair.Section.IssueId);
+            // The control's own section, since a break may have emptied or refilled the queue
+            // while the control waited.
+            _localImageStorage = new LocalIssueStorage(_sectionFrontControl.Section.IssueId);
             // Invoked directly with null arguments. The method uses neither.
             SectionFrontControlLayoutUpdated(null, null);
         }

@@ -293,6 +293,10 @@ namespace Wpf.UI
 
         public void SwitchToMyLibrary()
         {
+            if (VMLocator.Instance.SettingsVM.UpgradeRequired)
+            {
+                return;
+            }
             CloseServiceWindows(CloseBehaviour.CloseWindow, CloseBehaviour.CloseWindow, ResetSearchTextBox.Reset);
             _wall.Visibility = Visibility.Collapsed;
             _issueViewer.Visibility = Visibility.Collapsed;
