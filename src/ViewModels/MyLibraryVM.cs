@@ -111,7 +111,13 @@ namespace Wpf.ViewModels
         public ImageSource TopStoriesButtonImage
         {
             // A null result is not cached, so a missing resource is looked up again on every read.
-            get { return _topStoriesButtonImage ?? (_topStoriesButtonImage = GetImageSource(Assembly.GetExecutingAssembly().GetManifestResourceStream(DefaultTopStoriesImage))); }
+            get
+            {
+                if (_topStoriesButtonImage == null)
+                    using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(DefaultTopStoriesImage))
+                        _topStoriesButtonImage = GetImageSource(stream);
+                return _topStoriesButtonImage;
+            }
             set
             {
                 _topStoriesButtonImage = value;
