@@ -12,7 +12,6 @@ namespace Wpf.ViewModels
     public class PurchaseConfirmationVM : System.ComponentModel.INotifyPropertyChanged
     {
         private static PurchaseConfirmationVM _instance = null;
-        private System.ComponentModel.PropertyChangedEventHandler propertyChanged = null;
         private string _subscriptionPlan;
         private int _remainingFreeCredits;
         private string _additionalNewspaperPrice;
@@ -22,42 +21,11 @@ namespace Wpf.ViewModels
             get
             {
                 // Created on first access; every later call returns that same object.
-                return (PurchaseConfirmationVM._instance != null) ? PurchaseConfirmationVM._instance : (PurchaseConfirmationVM._instance = new PurchaseConfirmationVM());
+                return _instance ?? (_instance = new PurchaseConfirmationVM());
             }
         }
 
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                // Lock-free add: swap in the combined delegate only if no other thread changed the
-                // field since it was read, otherwise retry with the newer value, so concurrent
-                // subscribers are never lost.
-                System.ComponentModel.PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
-                System.ComponentModel.PropertyChangedEventHandler propertyChangedEventHandler2;
-                do
-                {
-                    propertyChangedEventHandler2 = propertyChangedEventHandler;
-                    System.ComponentModel.PropertyChangedEventHandler value2 = (System.ComponentModel.PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-                    propertyChangedEventHandler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.propertyChanged, value2, propertyChangedEventHandler2);
-                }
-                while (propertyChangedEventHandler != propertyChangedEventHandler2);
-            }
-            remove
-            {
-                // Same compare-and-retry loop as add, so a concurrent add or remove is not
-                // overwritten.
-                System.ComponentModel.PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
-                System.ComponentModel.PropertyChangedEventHandler propertyChangedEventHandler2;
-                do
-                {
-                    propertyChangedEventHandler2 = propertyChangedEventHandler;
-                    System.ComponentModel.PropertyChangedEventHandler value2 = (System.ComponentModel.PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-                    propertyChangedEventHandler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.propertyChanged, value2, propertyChangedEventHandler2);
-                }
-                while (propertyChangedEventHandler != propertyChangedEventHandler2);
-            }
-        }
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public string SubscriptionPlan
         {
@@ -70,7 +38,7 @@ namespace Wpf.ViewModels
                 _subscriptionPlan = value;
                 // The setter has no equality check, so listeners are notified even when the same
                 // value is assigned again.
-                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, propertyChanged, o => SubscriptionPlan);
+                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => SubscriptionPlan);
             }
         }
 
@@ -84,7 +52,7 @@ namespace Wpf.ViewModels
             {
                 // Any int is stored as given; no range check is made here.
                 _remainingFreeCredits = value;
-                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, propertyChanged, o => RemainingFreeCredits);
+                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => RemainingFreeCredits);
             }
         }
 
@@ -97,7 +65,7 @@ namespace Wpf.ViewModels
             set
             {
                 _additionalNewspaperPrice = value;
-                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, propertyChanged, o => AdditionalNewspaperPrice);
+                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => AdditionalNewspaperPrice);
             }
         }
 
