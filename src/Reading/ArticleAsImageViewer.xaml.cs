@@ -414,9 +414,7 @@ namespace Wpf.Reading
             // chunk holding it is loaded. The request is cleared first so it is served only once.
             if (this._requestedStory != null)
             {
-                var count =
-                    chunk.Count(o => o.Index == _requestedStory.Index);
-                if (count > 0)
+                if (chunk.Count(o => o.Index == _requestedStory.Index) > 0)
                 {
                     var requestedIndex = this._requestedStory.Index;
                     _requestedStory = null;
@@ -452,14 +450,12 @@ namespace Wpf.Reading
         private int CalculateNewLeftElementPosition(int firstAvailableLeftColumn, int pageIndex, int totalChunkColumns)
         {
             int pagePosition = firstAvailableLeftColumn - totalChunkColumns + 1;
-            int position = pagePosition + NumberOfColumnsPerPage * pageIndex;
-            return position;
+            return pagePosition + NumberOfColumnsPerPage * pageIndex;
         }
 
         private int CalculateAdditionalLeftElementPosition(int firstColumnOfChunk, int pageIndex, int totalChunkColumns)
         {
-            int position = firstColumnOfChunk + NumberOfColumnsPerPage * pageIndex;
-            return position;
+            return firstColumnOfChunk + NumberOfColumnsPerPage * pageIndex;
         }
 
         private PageDisplayElement CreatePageDisplayElement(string imageFileName, Chunk chunk, int pageIndex,
@@ -550,9 +546,8 @@ namespace Wpf.Reading
 
         private bool IsLastPage(int pageindex, int totalcolumns)
         {
-            var totalColumns = Utility.PagesFromColumns(totalcolumns, Orientation);
-            bool isLastPage = totalColumns == (pageindex + 1);
-            return isLastPage;
+            var totalPages = Utility.PagesFromColumns(totalcolumns, Orientation);
+            return totalPages == (pageindex + 1);
         }
 
         private FrameworkElement CreateVisualElement(PageDisplayElement element)
@@ -669,19 +664,19 @@ namespace Wpf.Reading
         /// story arrives. With no new articles, the canvas stays hidden and the spinner is not
         /// shown.
         /// </summary>
-        private void OnArticlesChanged(ArticlesVM articlesVM, ArticlesVM articlesVM1)
+        private void OnArticlesChanged(ArticlesVM oldArticles, ArticlesVM newArticles)
         {
             ClearData();
 
             _imagesCanvas.Visibility = Visibility.Collapsed;
 
-            if (articlesVM1 == null)
+            if (newArticles == null)
             {
                 return;
             }
 
             this._spinner.Visibility = Visibility.Visible;
-            ScrollToStory(articlesVM1.Story);
+            ScrollToStory(newArticles.Story);
         }
 
         /// <summary>
@@ -694,8 +689,7 @@ namespace Wpf.Reading
             {
                 return;
             }
-            int numberOfColumnsPerPage = NumberOfColumnsPerPage;
-            double positionDelta = numberOfColumnsPerPage * ActualColumnWidthWithGap;
+            double positionDelta = NumberOfColumnsPerPage * ActualColumnWidthWithGap;
 
             double limitedPosition = _currentPosition + positionDelta;
             limitedPosition = GetLimitedPosition(limitedPosition);
@@ -712,8 +706,7 @@ namespace Wpf.Reading
             {
                 return;
             }
-            int numberOfColumnsPerPage = -NumberOfColumnsPerPage;
-            double positionDelta = numberOfColumnsPerPage * ActualColumnWidthWithGap;
+            double positionDelta = -NumberOfColumnsPerPage * ActualColumnWidthWithGap;
 
             double limitedPosition = _currentPosition + positionDelta;
             limitedPosition = GetLimitedPosition(limitedPosition);
@@ -776,8 +769,7 @@ namespace Wpf.Reading
         {
             var position = e.Position;
             var xOffset = -((TranslateTransform) this._imagesCanvas.RenderTransform).X;
-            var originalPoint = new Point(position.X, position.Y);
-            var offsettedPoint = new Point(originalPoint.X, originalPoint.Y);
+            var offsettedPoint = new Point(position.X, position.Y);
             offsettedPoint.Offset(xOffset, 0);
             TopStoryArticleIssueButton button = GetButtonFromPosition(offsettedPoint);
 

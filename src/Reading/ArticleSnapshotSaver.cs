@@ -44,10 +44,10 @@ namespace Wpf.Reading
                 storyWriter.Write(GetBigStoryString(storyInfo, index));
         }
 
-        private static void SerializeSmallStories(Dictionary<int, SmallStoryInfo> storyInfoMap, int index, string fileName)
+        private static void SerializeSmallStories(Dictionary<int, SmallStoryInfo> storyInfoMap, int totalNumberOfColumns, string fileName)
         {
             using (var storyWriter = new StreamWriter(fileName))
-                storyWriter.Write(GetSmallStoriesString(storyInfoMap, index));
+                storyWriter.Write(GetSmallStoriesString(storyInfoMap, totalNumberOfColumns));
         }
 
         private static string GetBigStoryString(BigStoryInfo storyInfo, int index)

@@ -396,53 +396,13 @@ namespace Wpf.Reading
         {
             var resourceDictionary = new ResourceDictionary();
 
-            var resourceDictionary1 = new ResourceDictionary
-            {
-                Source = new Uri("/Wpf;component/Reading/Resources/ColorResources.xaml", UriKind.RelativeOrAbsolute)
-            };
             // WPF searches merged dictionaries from the last added to the first, so for a
             // duplicate key a later file wins.
-            resourceDictionary.MergedDictionaries.Add(resourceDictionary1);
-
-            var resourceDictionary2 =
-                new ResourceDictionary
-                    {
-                        Source =
-                            new Uri(
-                            "/Wpf;component/Reading/Resources/ArticleResources.xaml",
-                            UriKind.RelativeOrAbsolute)
-                    };
-            resourceDictionary.MergedDictionaries.Add(resourceDictionary2);
-
-            var resourceDictionary3 =
-                new ResourceDictionary
-                    {
-                        Source =
-                            new Uri(
-                            "/Wpf;component/Reading/Resources/DefaultSectionFrontResourcesFirstPart.xaml",
-                            UriKind.RelativeOrAbsolute)
-                    };
-            resourceDictionary.MergedDictionaries.Add(resourceDictionary3);
-
-            var resourceDictionary4 =
-                new ResourceDictionary
-                    {
-                        Source =
-                            new Uri(
-                            "/Wpf;component/Reading/Resources/DefaultSectionFrontResourcesSecondPart.xaml",
-                            UriKind.RelativeOrAbsolute)
-                    };
-            resourceDictionary.MergedDictionaries.Add(resourceDictionary4);
-
-            var resourceDictionary5 =
-                new ResourceDictionary
-                    {
-                        Source =
-                            new Uri(
-                            "/Wpf;component/Reading/Resources/StoryViewerResources.xaml",
-                            UriKind.RelativeOrAbsolute)
-                    };
-            resourceDictionary.MergedDictionaries.Add(resourceDictionary5);
+            resourceDictionary.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Wpf;component/Reading/Resources/ColorResources.xaml", UriKind.RelativeOrAbsolute) });
+            resourceDictionary.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Wpf;component/Reading/Resources/ArticleResources.xaml", UriKind.RelativeOrAbsolute) });
+            resourceDictionary.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Wpf;component/Reading/Resources/DefaultSectionFrontResourcesFirstPart.xaml", UriKind.RelativeOrAbsolute) });
+            resourceDictionary.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Wpf;component/Reading/Resources/DefaultSectionFrontResourcesSecondPart.xaml", UriKind.RelativeOrAbsolute) });
+            resourceDictionary.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Wpf;component/Reading/Resources/StoryViewerResources.xaml", UriKind.RelativeOrAbsolute) });
 
             return resourceDictionary;
         }
@@ -857,10 +817,10 @@ namespace Wpf.Reading
 
             _storyViewer.Document = vm.FlowDocument;
             // The readiness id uses the big story or, for a small chunk, the first small story.
-            var smallStory = vm.BigStory ?? vm.SmallStories.First();
+            var story = vm.BigStory ?? vm.SmallStories.First();
 
             #region Timeout handling
-            var id = new ArticleSnapshotId(viewType, smallStory.IssueId, smallStory.Index, _pageNo);
+            var id = new ArticleSnapshotId(viewType, story.IssueId, story.Index, _pageNo);
             ServiceProvider.ViewManager.IssueViewingHelper.ArticleViewReadinessEvents.FireContentFinishedLoading(id);
             #endregion
         }
@@ -897,11 +857,11 @@ namespace Wpf.Reading
         /// <summary>
         /// Loads the image in thread.
         /// </summary>
-        /// <param name="obj">The message.</param>
-        private void LoadImageInThread(LoadImageInArticleThreadMsg obj)
+        /// <param name="msg">The message.</param>
+        private void LoadImageInThread(LoadImageInArticleThreadMsg msg)
         {
             // Image actions run on the article thread, which owns the viewer's elements.
-            WorkQueue.DoWork(new ThreadActions(DoActionType.InsertImage, obj.Action));
+            WorkQueue.DoWork(new ThreadActions(DoActionType.InsertImage, msg.Action));
         }
 
         /// <summary>
