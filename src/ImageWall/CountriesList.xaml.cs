@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
@@ -44,16 +45,16 @@ namespace Wpf.ImageWall
         /// Works as a command list: each pick sends the country and then clears the selection, so
         /// the same country can be picked again.
         /// </summary>
-        private void _issues_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void _countries_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!_itemSelectionFromCode)
             {
-                var country = ((System.Collections.Generic.KeyValuePair<Microsoft.SceReader.Newspapers.Country, int>) (e.AddedItems[0])).Key;
+                var country = ((KeyValuePair<Country, int>) e.AddedItems[0]).Key;
                 Messenger.Default.Send(new CountrySelectedMsg(country.IsoCode));
                 // Set before clearing, because assigning SelectedIndex raises SelectionChanged
                 // again at once. That nested call, with no added item, only resets the flag.
                 _itemSelectionFromCode = true;
-                _issues.SelectedIndex = -1;
+                _countries.SelectedIndex = -1;
             }
             else
                 _itemSelectionFromCode = false;

@@ -24,7 +24,7 @@ namespace Wpf.ImageWall
       SetCountryMode();
       // Each time the control is shown again, for example after opening an issue collapsed it, it
       // starts over on the country list.
-      IsVisibleChanged += (a, b) =>
+      IsVisibleChanged += (sender, e) =>
         {
           if (IsVisible)
             SetCountryMode();

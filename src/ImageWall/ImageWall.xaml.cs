@@ -190,7 +190,6 @@ namespace Wpf.ImageWall
 
     private void BeginScroll(double offset)
     {
-      var canvas = _wallContainer;
       // This is the furthest the wall may move left: the wall length minus the viewport width. A
       // wall of 3000 in a 1000-wide viewport gives offsets from -2000 to 0. The parent must be a
       // ScrollViewer for the cast to succeed.
@@ -204,7 +203,7 @@ namespace Wpf.ImageWall
       else if (Math.Abs(newOffset) > maxNeg)
         newOffset = -maxNeg;
 
-      ((TranslateTransform) canvas.RenderTransform).X = newOffset;
+      ((TranslateTransform) _wallContainer.RenderTransform).X = newOffset;
     }
 
     public void Refresh()
@@ -218,9 +217,7 @@ namespace Wpf.ImageWall
       // The wall length is measured again from the new layout's cells.
       _wallLen = 0;
 
-      IEnumerable<WallCell> cells = GetCells();
-
-      Draw(_wallContainer, cells);
+      Draw(_wallContainer, GetCells());
     }
 
     private void Draw(Panel panel, IEnumerable<WallCell> cells)
@@ -241,20 +238,19 @@ namespace Wpf.ImageWall
     private void DrawEmptyCells(Panel panel)
     {
       // An alpha of 25 out of 255 is white at about 10% opacity.
-      var color = new SolidColorBrush(System.Windows.Media.Color.FromArgb(25, 255, 255, 255));
+      var brush = new SolidColorBrush(Color.FromArgb(25, 255, 255, 255));
 
-      Pen pen = new Pen(color, 0);
-      IEnumerable<Rect> emptyTileRects = _board.GetEmptyTileRectangles();
+      Pen pen = new Pen(brush, 0);
 
-      foreach (Rect rect in emptyTileRects)
+      foreach (Rect rect in _board.GetEmptyTileRectangles())
       {
         DrawingVisual drawingVisual = new DrawingVisual();
 
-        var innerRect = new System.Windows.Rect(0, 0, rect.Width, rect.Height);
+        var innerRect = new Rect(0, 0, rect.Width, rect.Height);
 
         using (DrawingContext dc = drawingVisual.RenderOpen())
         {
-          dc.DrawRectangle(color, pen, innerRect);
+          dc.DrawRectangle(brush, pen, innerRect);
         }
  
         {int dpi = ScreenDPIResolver.GetDpi();
@@ -321,13 +317,13 @@ namespace Wpf.ImageWall
       var visual = new DrawingVisual();
       using (DrawingContext dc = visual.RenderOpen())
       {
-        var innerRect1 = new Rect(0, 0, innerRect.Width, innerRect.Height);
-        var innerRect2 = new Rect(x, y, destinationSize.Width, destinationSize.Height);
+        var tileRect = new Rect(0, 0, innerRect.Width, innerRect.Height);
+        var imageRect = new Rect(x, y, destinationSize.Width, destinationSize.Height);
 
-        dc.DrawImage(croppedBitmap, innerRect2);
+        dc.DrawImage(croppedBitmap, imageRect);
 
         // The shading is drawn after the image so that it lies on top of it.
-        DrawShading(innerRect1, dc);
+        DrawShading(tileRect, dc);
       }
       {int dpi = ScreenDPIResolver.GetDpi();
         RenderTargetBitmap bitmap = new RenderTargetBitmap(
@@ -344,7 +340,7 @@ namespace Wpf.ImageWall
 
     private static void DrawShading(Rect innerRect, DrawingContext dc)
     {
-      var drawing = new GeometryDrawing(System.Windows.Media.Brushes.Black, null, new RectangleGeometry(innerRect));
+      var drawing = new GeometryDrawing(Brushes.Black, null, new RectangleGeometry(innerRect));
       var group = new DrawingGroup();
       group.Children.Add(drawing);
       group.OpacityMask = GetOpasityBrush();
@@ -360,26 +356,23 @@ namespace Wpf.ImageWall
     {
       // The gradient runs from the bottom (0,1) to the top (0,0). It starts at 80% opacity and is
       // transparent from 10% of the height upward, which darkens a band along the bottom edge.
-      Brush opacityMask = new LinearGradientBrush(new GradientStopCollection(
+      return new LinearGradientBrush(new GradientStopCollection(
                                                     new[]
                                                     {
                                                       new GradientStop(
-                                                        new System.Windows.Media.Color
+                                                        new Color
                                                         {ScA = 0.8f, ScB = 1, ScG = 1, ScR = 1}, 0),
                                                       new GradientStop(
-                                                        System.Windows.Media.Colors.Transparent, 0.1)
+                                                        Colors.Transparent, 0.1)
                                                     }
-                                                    ), new System.Windows.Point(0, 1), new System.Windows.Point(0, 0));
-      return opacityMask;
+                                                    ), new Point(0, 1), new Point(0, 0));
     }
 
     private static CroppedBitmap GetBitmapImage(string tileImagePath, int avelibleHeight)
     {
       // The bytes are loaded into memory first, so the file is not held open once the image is
       // decoded.
-      byte[] blobData = File.ReadAllBytes(tileImagePath);
-
-      var stream = new MemoryStream(blobData);
+      var stream = new MemoryStream(File.ReadAllBytes(tileImagePath));
 
       var src = new BitmapImage();
       src.BeginInit();
@@ -477,18 +470,15 @@ namespace Wpf.ImageWall
       if (!File.Exists(filename))
         return false;
 
-      FileInfo fi = new FileInfo(filename);
-
       // A zero-length file counts as missing.
-      return fi.Length > 0;
+      return new FileInfo(filename).Length > 0;
     }
 
     private static string GetIssueName(string filename)
     {
       string cid = ImageCache.GetCidFromFilename(filename);
 
-      var ndRegistry = VMLocator.Instance.NdRegistry;
-      var np = ndRegistry.GetByCid(cid);
+      var np = VMLocator.Instance.NdRegistry.GetByCid(cid);
 
       if (np != null)
         return np.Title;
@@ -517,7 +507,7 @@ namespace Wpf.ImageWall
     private static Label GetLabel(string issueName)
     {
       var accessText = new AccessText {TextWrapping = TextWrapping.WrapWithOverflow, TextAlignment = TextAlignment.Center, Text = issueName};
-      Label label = new Label
+      return new Label
       {
         Content = accessText,
         FontSize = 15,
@@ -526,7 +516,6 @@ namespace Wpf.ImageWall
         Foreground = Brushes.Black,
         HorizontalAlignment = HorizontalAlignment.Center
       };
-      return label;
     }
 
     private void RemoveControl(Rect rect)

@@ -69,18 +69,13 @@ namespace Wpf.ImageWall
             set
             {
                 _currSelectedIndex = value;
-                NotifyPropertyChangedProvider.NotifyPropertyChanged(this, ch, o => CurrSelectedIndex);
+                NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => CurrSelectedIndex);
             }
         }
         #region Routed Events
         public static readonly RoutedEvent NewspaperSelectedEvent =
             EventManager.RegisterRoutedEvent("NewspaperSelected", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(IssueListView));
 
-        /// <summary>
-        /// Backing delegate for PropertyChanged, filled through the custom add and remove
-        /// accessors.
-        /// </summary>
-        private PropertyChangedEventHandler ch;
 
 
 
@@ -183,11 +178,7 @@ namespace Wpf.ImageWall
 
         #region Implementation of INotifyPropertyChanged
 
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add { ch += value; }
-            remove { ch -= value; }
-        }
+        public event PropertyChangedEventHandler PropertyChanged;
         #endregion
     }
 }

@@ -62,7 +62,7 @@ namespace Wpf.ImageWall
             _issuesListControl.ScrollToByKey(e.Key);
         }
 
-        private void SearchTxtGotFocus(object sender, RoutedEventArgs e)
+        private void GridPanelGotFocus(object sender, RoutedEventArgs e)
         {
             // The handler is attached to the grid, so focus reaching any child raises it. It
             // closes the download dialog but keeps the search text.

@@ -18,8 +18,7 @@ namespace Wpf.Images
 
         public ImageCache()
         {
-            WallThumbnailFileManager thumbNailFileManager = VMLocator.Instance.ThumbNailFileManager;
-            _imagesPath = thumbNailFileManager.ImagesPath;
+            _imagesPath = VMLocator.Instance.ThumbNailFileManager.ImagesPath;
         }
 
         /// <summary>
@@ -31,7 +30,7 @@ namespace Wpf.Images
         {
             BitmapImage image = GetSmall(cid);
             if (image == null)
-                new WebImageDownloader().DownloadImage(GetThumbPath(cid, 110), GetUri(cid, 110), callback);
+                new WebImageDownloader().DownloadImage(GetThumbPath(cid, Thumbnail.SMALL_SIZE), GetUri(cid, Thumbnail.SMALL_SIZE), callback);
             return image;
         }
 
@@ -42,13 +41,12 @@ namespace Wpf.Images
 
         public BitmapImage GetSmall(string cid)
         {
-            string path = GetThumbPath(cid, 110);
+            string path = GetThumbPath(cid, Thumbnail.SMALL_SIZE);
             if (!File.Exists(path))
                 return null;
             try
             {
-                BitmapImage image = ReadImageFromFile(path);
-                return image;
+                return ReadImageFromFile(path);
             }
             catch
             {

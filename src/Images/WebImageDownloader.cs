@@ -19,7 +19,7 @@ namespace Wpf.Images
             _action = action;
 
             var webClient = new WebClient();
-            webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadCompleted);
+            webClient.DownloadFileCompleted += DownloadCompleted;
             webClient.DownloadFileAsync(uri, localPath);
 
             _localPath = localPath;

@@ -14,9 +14,7 @@ namespace Wpf.ImageWall.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var isoCode = value;
-
-            return Path.Combine(ContentDimensions.Instance.BasePath, "Images", "Flags", string.Format("{0}.png", isoCode));
+            return Path.Combine(ContentDimensions.Instance.BasePath, "Images", "Flags", string.Format("{0}.png", value));
         }
 
         /// <summary>

@@ -58,10 +58,10 @@ namespace Wpf.ImageWall.Flags
       }
     }
 
-    public Uri GetThumbUri(string cid, int size)
+    public Uri GetThumbUri(string isoCode, int size)
     {
-      // The cid fills the file-name part of the address.
-      return new Uri(String.Format(DIRECT_THUMB_URI_FORMAT, cid, size));
+      // The ISO code fills the file-name part of the address.
+      return new Uri(String.Format(DIRECT_THUMB_URI_FORMAT, isoCode, size));
     }
   }
 }

@@ -18,8 +18,8 @@ namespace Wpf.ImageWall.Thumbs
         public ThumbnailProvider(IEnumerable<Thumbnail> thumbs, string path)
         {
             // The same thumbs sequence is enumerated twice, once per size.
-            _small = GetThumbnailCollection(thumbs, 110);
-            _large = GetThumbnailCollection(thumbs, 225);  
+            _small = GetThumbnailCollection(thumbs, Thumbnail.SMALL_SIZE);
+            _large = GetThumbnailCollection(thumbs, Thumbnail.LARGE_SIZE);  
             _path = path;
         }
 
@@ -32,14 +32,12 @@ namespace Wpf.ImageWall.Thumbs
 
         public string GetNextSmall()
         {
-            var thumb = _small.GetNext();
-            return Path.Combine(_path, thumb.FileName);
+            return Path.Combine(_path, _small.GetNext().FileName);
         }
 
         public string GetNextLarge()
         {
-            var thumb = _large.GetNext();           
-            return Path.Combine(_path, thumb.FileName);
+            return Path.Combine(_path, _large.GetNext().FileName);
         }
 
         public void Reset()
@@ -52,8 +50,8 @@ namespace Wpf.ImageWall.Thumbs
         {
             // New thumbnails are filtered with the same rules as the constructor before being
             // merged.
-            _small.InsertRange(GetThumbnailCollection(thumbnails, 110));
-            _large.InsertRange(GetThumbnailCollection(thumbnails, 225));
+            _small.InsertRange(GetThumbnailCollection(thumbnails, Thumbnail.SMALL_SIZE));
+            _large.InsertRange(GetThumbnailCollection(thumbnails, Thumbnail.LARGE_SIZE));
         }
     }
 }

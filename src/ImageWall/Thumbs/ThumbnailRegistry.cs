@@ -9,7 +9,7 @@ namespace Wpf.ImageWall.Thumbs
         private const int SMALL_THUMBS_ON_ONE_PAGE = 29;
 
 
-        private int _currentCid;
+        private int _currentCidIndex;
         private string[] _cids;
 
         private List<Thumbnail> Thumbs { get; set; }
@@ -21,15 +21,15 @@ namespace Wpf.ImageWall.Thumbs
         public IList<Thumbnail> CreateThumbnailsFromLargeAndSmall(string[] cids)
         {
             Thumbs = new List<Thumbnail>();
-            Thumbs.AddRange(GetThumbNails(ReadCids(cids[0]), 225));
-            Thumbs.AddRange(GetThumbNails(ReadCids(cids[1]), 110));
+            Thumbs.AddRange(GetThumbNails(ReadCids(cids[0]), Thumbnail.LARGE_SIZE));
+            Thumbs.AddRange(GetThumbNails(ReadCids(cids[1]), Thumbnail.SMALL_SIZE));
             return Thumbs;
         }
 
         public IEnumerable<Thumbnail> CreateThumbnailsFromCids(IEnumerable<string> cids)
         {
             _cids = cids.ToArray();
-            _currentCid = 0;
+            _currentCidIndex = 0;
             Thumbs = new List<Thumbnail>();
             ReadThumbs();
             return Thumbs;
@@ -43,26 +43,26 @@ namespace Wpf.ImageWall.Thumbs
         {
             do
             {
-                CreateThumbs(225, LARGE_THUMBS_ON_ONE_PAGE);
-                if (_currentCid >= _cids.Length)
+                CreateThumbs(Thumbnail.LARGE_SIZE, LARGE_THUMBS_ON_ONE_PAGE);
+                if (_currentCidIndex >= _cids.Length)
                     return;
 
-                CreateThumbs(110, SMALL_THUMBS_ON_ONE_PAGE);
-            } while (_currentCid < _cids.Length);
+                CreateThumbs(Thumbnail.SMALL_SIZE, SMALL_THUMBS_ON_ONE_PAGE);
+            } while (_currentCidIndex < _cids.Length);
         }
 
-        private void CreateThumbs(int thumbSize, int maxSize)
+        private void CreateThumbs(int thumbSize, int maxCount)
         {
             // Clamps the final batch to the ids still left.
-            var size = System.Math.Min(maxSize, _cids.Length - _currentCid);
-            var thumbNames = _cids.Where((item, ind) => ind >= _currentCid && ind < size + _currentCid);
-            Thumbs.AddRange(thumbNames.Select(
+            var count = System.Math.Min(maxCount, _cids.Length - _currentCidIndex);
+            var pageCids = _cids.Where((item, ind) => ind >= _currentCidIndex && ind < count + _currentCidIndex);
+            Thumbs.AddRange(pageCids.Select(
                 cid => new Thumbnail
                 {
                     Cid = cid,
                     Size = thumbSize
                 }).ToList());
-            _currentCid += size;
+            _currentCidIndex += count;
         }
 
         private static IEnumerable<Thumbnail> GetThumbNails(IEnumerable<string> cids, int size)
@@ -73,8 +73,7 @@ namespace Wpf.ImageWall.Thumbs
         private static IEnumerable<string> ReadCids(string cids)
         {
             // Pieces are trimmed but empty ones are kept, so a trailing comma yields an empty id.
-            string[] c = cids.Split(',');
-            return c.Select(o => o.Trim()).ToArray();
+            return cids.Split(',').Select(o => o.Trim()).ToArray();
         }
     }
 }

@@ -90,22 +90,18 @@ namespace Wpf.ImageWall.Thumbs
 
             return (from file in fsArray
                     select new { file, names = file.Name.Split('_') }
-                        into a where a.names[0] == cid select a.file.FullName).FirstOrDefault();
+                        into entry where entry.names[0] == cid select entry.file.FullName).FirstOrDefault();
         }
 
         public static IEnumerable<string> CidsByCountry(string countryIsoCode)
         {
             // Needs VMLocator.Instance to be set up beforehand.
-            var nd = VMLocator.Instance.NdRegistry;
-            var filter = nd.SelectByCountry(countryIsoCode);
-            return filter.Select(newspaper => newspaper.Cid).ToList();
+            return VMLocator.Instance.NdRegistry.SelectByCountry(countryIsoCode).Select(newspaper => newspaper.Cid).ToList();
         }
 
         public static IEnumerable<string> CidsByLanguage(string language)
         {
-            var nd = VMLocator.Instance.NdRegistry;
-            var filter = nd.SelectByLanguage(language);
-            return filter.Select(newspaper => newspaper.Cid).ToList();
+            return VMLocator.Instance.NdRegistry.SelectByLanguage(language).Select(newspaper => newspaper.Cid).ToList();
         }
 
         #endregion
