@@ -10,18 +10,18 @@ namespace Wpf.UI
     /// </summary>
     class ImageQueue<T> where T : IEquatable<T>
     {
-        readonly Queue<T> _imagesToDownload = new Queue<T>();
+        readonly Queue<T> _items = new Queue<T>();
 
         public event EventHandler ItemReadyForProcessing;
 
-        public void Enqueue(T obj)
+        public void Enqueue(T item)
         {
             // Duplicates are ignored, found by a linear scan.
-            if (_imagesToDownload.Where(o => o.Equals(obj)).Count() > 0)
+            if (_items.Where(o => o.Equals(item)).Count() > 0)
                 return;
 
-            _imagesToDownload.Enqueue(obj);
-            if (_imagesToDownload.Count == 1)
+            _items.Enqueue(item);
+            if (_items.Count == 1)
             {
                 RaiseEvent();
             }
@@ -30,13 +30,13 @@ namespace Wpf.UI
         public T Peek()
         {
             // Throws when the queue is empty.
-            return _imagesToDownload.Peek();
+            return _items.Peek();
         }
 
         public T Dequeue()
         {
-            var item = _imagesToDownload.Dequeue();
-            if (_imagesToDownload.Count > 0)
+            var item = _items.Dequeue();
+            if (_items.Count > 0)
             {
                 RaiseEvent();
             }

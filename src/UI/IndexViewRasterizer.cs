@@ -77,7 +77,7 @@ namespace Wpf.UI
             _snapshottingPaused = true;
         }
 
-        private void OnActionsTimerOnTick(object a, EventArgs b)
+        private void OnActionsTimerOnTick(object sender, EventArgs e)
         {
             Action actionToExecute;
             lock (_actionsForMainThread)
@@ -191,11 +191,11 @@ namespace Wpf.UI
             _sectionFrontControl.SetSection(section);
         }
 
-        private void LoadImageInThread(LoadImageInIndexThreadMsg obj)
+        private void LoadImageInThread(LoadImageInIndexThreadMsg msg)
         {
             // The image-loading action runs on the index thread when ProcessAction handles
             // InsertMainImage.
-            DoWork(new ThreadActions(DoActionType.InsertMainImage, obj.Action));
+            DoWork(new ThreadActions(DoActionType.InsertMainImage, msg.Action));
         }
 
         private static ResourceDictionary GetResource()
@@ -204,23 +204,8 @@ namespace Wpf.UI
             // wins over the first.
             var resourceDictionary = new ResourceDictionary();
 
-            var dictionary1 = new ResourceDictionary
-                {
-                    Source =
-                        new Uri(
-                        "/Wpf;component/Reading/Resources/DefaultSectionFrontResourcesFirstPart.xaml",
-                        UriKind.RelativeOrAbsolute)
-                };
-            resourceDictionary.MergedDictionaries.Add(dictionary1);
-
-            var dictionary2 = new ResourceDictionary
-                {
-                    Source =
-                        new Uri(
-                        "/Wpf;component/Reading/Resources/DefaultSectionFrontResourcesSecondPart.xaml",
-                        UriKind.RelativeOrAbsolute)
-                };
-            resourceDictionary.MergedDictionaries.Add(dictionary2);
+            resourceDictionary.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Wpf;component/Reading/Resources/DefaultSectionFrontResourcesFirstPart.xaml", UriKind.RelativeOrAbsolute) });
+            resourceDictionary.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Wpf;component/Reading/Resources/DefaultSectionFrontResourcesSecondPart.xaml", UriKind.RelativeOrAbsolute) });
             return resourceDictionary;
         }
 
@@ -298,7 +283,7 @@ namespace Wpf.UI
                     return ViewType.Landscape;
                 }
             }
-            return 0;
+            return ViewType.Portrait;
         }
 
         private void OnReadyToTakeSnapshot(object sender, EventArgs e)
@@ -327,10 +312,7 @@ namespace Wpf.UI
               SerializeSection(_sectionFrontControl.Section,
                                _localImageStorage.GetIndexViewStoryPositionsXmlPath(id),
                                _sectionFrontControl.ViewType);
-            // Copies captured by the lambda, which runs later on the UI thread.
-            var snapshotId = id;
-            int fileNumber1 = fileNumber;
-            CallMethodInMainThread(()=> Utility.SendMessage(new IndexSnapshotReadyMsg(snapshotId, fileNumber1)));
+            CallMethodInMainThread(()=> Utility.SendMessage(new IndexSnapshotReadyMsg(id, fileNumber)));
             // Dequeues the finished section and clears ProcessingInProgress. The next snapshot
             // starts on a later pass of Go on this thread.
             FinishSnapshotting(_sectionFrontControl.ViewType);

@@ -238,7 +238,7 @@ namespace Wpf.UI
             RefreshWall();
         }
 
-        private void SwitchToWall(SwitchToWallMsg obj)
+        private void SwitchToWall(SwitchToWallMsg msg)
         {
             // All view switches are blocked while an upgrade is required. OnNewVersionAvailable
             // sets this flag for a mandatory version.
@@ -268,11 +268,10 @@ namespace Wpf.UI
             {
                 return;
             }
-            var path = _basePath;
             // For issue "123" this gives smart\123\layout.xml and cache\123.pdn under the base
             // path.
-            var xmlPath = Path.Combine(path, "smart", msg.IssueId, "layout.xml");
-            var pdnPath = Path.Combine(path, "cache", msg.IssueId + ".pdn");
+            var xmlPath = Path.Combine(_basePath, "smart", msg.IssueId, "layout.xml");
+            var pdnPath = Path.Combine(_basePath, "cache", msg.IssueId + ".pdn");
             SceReaderSettings.Instance.SetDirectories(xmlPath, pdnPath);
 
             // Cached data for the issue is cleared before the viewer loads it, so stale section
@@ -363,7 +362,7 @@ namespace Wpf.UI
             return true;
         }
 
-        private void ChangeSectionViewTo(ChangeSectionViewToMsg obj)
+        private void ChangeSectionViewTo(ChangeSectionViewToMsg msg)
         {
             if (VMLocator.Instance.SettingsVM.UpgradeRequired)
             {
@@ -371,7 +370,7 @@ namespace Wpf.UI
             }
             _wall.Visibility = Visibility.Collapsed;
             _myLibraryView.Visibility = Visibility.Collapsed;
-            switch ((obj).NextView)
+            switch (msg.NextView)
             {
                 // BySection shows the PDF host window, while BySectionPdf and TopStories show the
                 // issue viewer.
@@ -395,7 +394,7 @@ namespace Wpf.UI
                 case SectionView.BySectionPdf:
                     _pdfView.Visibility = Visibility.Collapsed;
                     _issueViewer.Visibility = Visibility.Visible;
-                    ServiceProvider.ViewManager.CurrentViewMode = obj.NextView;
+                    ServiceProvider.ViewManager.CurrentViewMode = msg.NextView;
                     _ctlBars.SetControlBar(ControlBar.SectionView);
                     _ctlBars.ShowControls();
                     break;
@@ -445,10 +444,9 @@ namespace Wpf.UI
                     // The critical region tells the host that aborting this thread mid-resize
                     // could leave the window and content sizes out of step.
                     Thread.BeginCriticalRegion();
-                    var screenDimensions = SystemParameters.WorkArea;
                     // WorkArea is in device-independent units, but the host window is sized in
                     // physical pixels.
-                    var screenWidth = (int) ScreenDPIResolver.DevIndPixToPix(screenDimensions.Width);
+                    var screenWidth = (int) ScreenDPIResolver.DevIndPixToPix(SystemParameters.WorkArea.Width);
                     var screenHeight = (int) ScreenDPIResolver.DevIndPixToPix(SystemParameters.WorkArea.Height);
                     _adapter.AdjustMainWindowSize(screenWidth, screenHeight);
                     ContentDimensions.Instance.SetContentDimensions();
@@ -471,20 +469,19 @@ namespace Wpf.UI
 
         private void InitializeReaderObjects()
         {
-            var main = _basePath;
-            _thumbFileManager = new WallThumbnailFileManager(main);
+            _thumbFileManager = new WallThumbnailFileManager(_basePath);
             // Directories are created before the registry lists the stored CIDs.
             _thumbFileManager.CreateDirectories();
 
-            InitializeNewspaperFactory(main);
+            InitializeNewspaperFactory(_basePath);
             var thumbReg = new ThumbnailRegistry();
             var tns = thumbReg.CreateThumbnailsFromLargeAndSmall(_thumbFileManager.Cids());
 
             _thumbDownloader = new ThumbDownloader(_thumbFileManager.ImagesPath, tns);
             var tnp = new ThumbnailProvider(tns, _thumbFileManager.ImagesPath);
 
-            VMLocator.Instance.SetImageWallVM(new ImageWallVM(tnp, main));
-            ContentDimensions.Instance.BasePath = main;
+            VMLocator.Instance.SetImageWallVM(new ImageWallVM(tnp, _basePath));
+            ContentDimensions.Instance.BasePath = _basePath;
             VMLocator.Instance.SetThumbNailFileManager(_thumbFileManager);
             VMLocator.Instance.SetThumbDownloader(_thumbDownloader);
             // One flag is fetched for every country the newspaper factory knows, so the factory
@@ -531,20 +528,19 @@ namespace Wpf.UI
             // Black-out dates from the previous issue are cleared before the new issue's data
             // arrives through OnGotIssueDates.
             _downloader.ResetBlackOutDates();
-            DownloadDialogDataVM d1 = VMLocator.Instance.DownloadDataVM;
-            d1.Init(id);
+            VMLocator.Instance.DownloadDataVM.Init(id);
         }
 
-        private static void DoDownloading(DoDownloadingMsg obj)
+        private static void DoDownloading(DoDownloadingMsg msg)
         {
             // The CID must be a decimal number from 0 to 4294967295. Otherwise uint.Parse throws
             // FormatException or OverflowException.
-            _adapter.DownloadIssue(uint.Parse(obj.CID), "", obj.Date);
+            _adapter.DownloadIssue(uint.Parse(msg.CID), "", msg.Date);
         }
 
-        private static void SetIssueAutodeliveryOnOrOff(DoAutodeliveryOnOrOff obj)
+        private static void SetIssueAutodeliveryOnOrOff(DoAutodeliveryOnOrOff msg)
         {
-            _adapter.SetIssueAutodeliveryOnOrOff(uint.Parse(obj.CID), obj.AutoDelivery);
+            _adapter.SetIssueAutodeliveryOnOrOff(uint.Parse(msg.CID), msg.AutoDelivery);
         }
 
 
@@ -554,7 +550,7 @@ namespace Wpf.UI
             ShowWindow(_mainHwnd, SW_SHOWMINIMIZED);
         }
 
-        private void NavigatedToSection(SetCurrentSectionMsg obj)
+        private void NavigatedToSection(SetCurrentSectionMsg msg)
         {
             switch (ServiceProvider.ViewManager.CurrentViewMode)
             {
@@ -570,7 +566,7 @@ namespace Wpf.UI
                 // In the PDF view only the adapter's section changes, and the visible controls
                 // stay as they are.
                 case SectionView.BySection:
-                    _adapter.SetIssueSection(obj.SectionId);
+                    _adapter.SetIssueSection(msg.SectionId);
                     break;
             }
         }
@@ -619,13 +615,10 @@ namespace Wpf.UI
             }
             _adapter.SetFullScreenMode(false);
             _ctlBars.ShowControls();
-            var msg = new ChangeSectionViewToMsg(SectionView.BySectionPdf);
-
-            var path = _basePath;
             var issueId = _issueViewer.MagazinId.ToString();
             // Directory.GetFiles throws if this cache folder does not exist, so the issue must
             // already be opened and its .pdn folder created.
-            var pdnPath = Path.Combine(path, "cache", issueId + ".pdn");
+            var pdnPath = Path.Combine(_basePath, "cache", issueId + ".pdn");
             // Pages are shown in spreads: an even PageIndex is the left page and PageIndex + 1 the
             // right one; an odd PageIndex is the right page and PageIndex - 1 the left one.
             // PageIndex 4 gives "04_*.jpg" and "05_*.jpg", PageIndex 7 gives "06_*.jpg" and
@@ -636,19 +629,19 @@ namespace Wpf.UI
             // D2 pads to at least two digits, so page 3 matches "03_*.jpg" and page 112 matches
             // "112_*.jpg". Only the first matching file is used. If nothing matches, that side
             // stays null.
-            var leftName = string.Format("{0:D2}_*.jpg", data.PageIndex);
+            var pageName = string.Format("{0:D2}_*.jpg", data.PageIndex);
             string pdfTargetLeft = null, pdfTargetRight = null;
 
             if (isLeftPage)
             {
-                leftPages = Directory.GetFiles(pdnPath, leftName);
+                leftPages = Directory.GetFiles(pdnPath, pageName);
                 if (leftPages.Length > 0)
                 {
                     pdfTargetLeft = leftPages[0];
                 }
 
-                var rightName = string.Format("{0:D2}_*.jpg", (data.PageIndex + 1));
-                rightPages = Directory.GetFiles(pdnPath, rightName);
+                var nextPageName = string.Format("{0:D2}_*.jpg", (data.PageIndex + 1));
+                rightPages = Directory.GetFiles(pdnPath, nextPageName);
                 if (rightPages.Length > 0)
                 {
                     pdfTargetRight = rightPages[0];
@@ -660,15 +653,15 @@ namespace Wpf.UI
                 // looked up from here.
                 if (data.PageIndex != 1)
                 {
-                    var rightName = string.Format("{0:D2}_*.jpg", (data.PageIndex - 1));
-                    leftPages = Directory.GetFiles(pdnPath, rightName);
+                    var previousPageName = string.Format("{0:D2}_*.jpg", (data.PageIndex - 1));
+                    leftPages = Directory.GetFiles(pdnPath, previousPageName);
                     if (leftPages.Length > 0)
                     {
                         pdfTargetLeft = leftPages[0];
                     }
                 }
 
-                rightPages = Directory.GetFiles(pdnPath, leftName);
+                rightPages = Directory.GetFiles(pdnPath, pageName);
                 if (rightPages.Length > 0)
                 {
                     pdfTargetRight = rightPages[0];
@@ -678,7 +671,7 @@ namespace Wpf.UI
             // The PDF panel images must be set before the view switch makes the issue viewer
             // visible. The story is navigated to only after that switch.
             _issueViewer.SetPdfPanelVisibility(Visibility.Visible, pdfTargetLeft, pdfTargetRight);
-            ChangeSectionViewTo(msg);
+            ChangeSectionViewTo(new ChangeSectionViewToMsg(SectionView.BySectionPdf));
             ServiceProvider.ViewManager.NavigateToStory(data.Guid);
         }
 
@@ -756,11 +749,11 @@ namespace Wpf.UI
             return 1;
         }
 
-        private void Waiting(WaitingMsg obj)
+        private void Waiting(WaitingMsg msg)
         {
-            if (obj.ShowText)
+            if (msg.ShowText)
             {
-                StartWaiting(obj.Text);
+                StartWaiting(msg.Text);
             }
             else
             {
