@@ -105,8 +105,8 @@ namespace Wpf.ViewModels
       // This is set before the messages are sent, so their handlers read true. It is never reset
       // here.
       DoRegistration = true;
-      GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CloseServiceWindowsMsg());
-      GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new DoRegistrationMsg());
+      Messenger.Default.Send(new CloseServiceWindowsMsg());
+      Messenger.Default.Send(new DoRegistrationMsg());
     }
 
     bool CanAuthorize()

@@ -235,45 +235,45 @@ namespace Wpf.ViewModels
         {
             var dates = slist.Split(';');
 
-            List<DateTime> dl = (from dateString in dates where !string.IsNullOrWhiteSpace(dateString) 
+            List<DateTime> issueDates = (from dateString in dates where !string.IsNullOrWhiteSpace(dateString) 
                                  select ParseDate(dateString)).ToList();
 
             // Cleared in place without a BlackoutDates notification; AvailableIssueDatesChangedMsg
             // below is the signal.
             this.BlackoutDates.Clear();
 
-            DateTime tempDate = this.DateStart;
+            DateTime rangeStart = this.DateStart;
             // Walks from oldest to newest and blacks out each gap before an issue date. With
             // DateStart Jan 1 and issues Jan 3 and Jan 5, the ranges are Jan 1–2, Jan 4–4, then
-            // Jan 6–DateEnd. Dates before tempDate, including duplicates, add nothing.
-            for (int i = dl.Count - 1; i >= 0; i--)
+            // Jan 6–DateEnd. Dates before rangeStart, including duplicates, add nothing.
+            for (int i = issueDates.Count - 1; i >= 0; i--)
             {
-                if (dl[i].CompareTo(tempDate) == 0)
+                if (issueDates[i].CompareTo(rangeStart) == 0)
                 {                    
-                    tempDate = dl[i].AddDays(1);
+                    rangeStart = issueDates[i].AddDays(1);
                     continue;
                 }
 
-                var dateToCheck = dl[i].AddDays(-1);
-                if (dateToCheck.CompareTo(tempDate) >= 0)
+                var dateToCheck = issueDates[i].AddDays(-1);
+                if (dateToCheck.CompareTo(rangeStart) >= 0)
                 {
-                    this.BlackoutDates.Add(new CalendarDateRange(tempDate, dateToCheck));
-                    tempDate = dl[i].AddDays(1);
+                    this.BlackoutDates.Add(new CalendarDateRange(rangeStart, dateToCheck));
+                    rangeStart = issueDates[i].AddDays(1);
                 }
             }
 
             // Skipped when the newest issue falls on DateEnd itself.
-            if (tempDate.CompareTo(this.DateEnd) <= 0)
+            if (rangeStart.CompareTo(this.DateEnd) <= 0)
             {
-                this.BlackoutDates.Add(new CalendarDateRange(tempDate, this.DateEnd));
+                this.BlackoutDates.Add(new CalendarDateRange(rangeStart, this.DateEnd));
             }
             
             //request new calendar thumb
-            if (dl.Count > 0)
+            if (issueDates.Count > 0)
             {
                 // The first entry becomes Date and its thumb is requested. With no entries, Date
                 // stays as it was.
-                this.Date = dl[0];
+                this.Date = issueDates[0];
             }
 
             Messenger.Default.Send(new AvailableIssueDatesChangedMsg());

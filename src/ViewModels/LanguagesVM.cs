@@ -16,7 +16,7 @@ namespace Wpf.ViewModels
 
         static LanguagesVM _instance;
 
-        private readonly IEnumerable<KeyValuePair<Language, int>> _countries;
+        private readonly IEnumerable<KeyValuePair<Language, int>> _languages;
 
         /// <summary>
         /// Null until Initialize runs, and each Initialize call replaces the instance.
@@ -32,7 +32,7 @@ namespace Wpf.ViewModels
             {
                 // Each get builds a new collection from a fresh enumeration of the source. Popular
                 // languages are sorted by count, highest first, while the rest are sorted by name.
-                return new ObservableCollection<KeyValuePair<Language, int>>(_countries.Where(
+                return new ObservableCollection<KeyValuePair<Language, int>>(_languages.Where(
                     n => POPULAR_LANGUAGES.Contains(n.Key.Name)).OrderByDescending(
                         n => n.Value));
             }
@@ -42,15 +42,15 @@ namespace Wpf.ViewModels
         {
             get
             {
-                return new ObservableCollection<KeyValuePair<Language, int>>(_countries.Where(
+                return new ObservableCollection<KeyValuePair<Language, int>>(_languages.Where(
                     n => !POPULAR_LANGUAGES.Contains(n.Key.Name)).OrderBy(
                         n => n.Key.Name));
             }
         }
 
-        LanguagesVM(IEnumerable<KeyValuePair<Language, int>> countries)
+        LanguagesVM(IEnumerable<KeyValuePair<Language, int>> languages)
         {
-            this._countries = countries;
+            this._languages = languages;
         }
 
         public static void Initialize(IEnumerable<KeyValuePair<Language, int>> languages)

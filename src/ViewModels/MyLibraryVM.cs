@@ -222,9 +222,9 @@ namespace Wpf.ViewModels
             _tapTimer.Stop();
         }
 
-        private void OnSetMyLibraryEditMode(SetMyLibraryEditModeMsg obj)
+        private void OnSetMyLibraryEditMode(SetMyLibraryEditModeMsg msg)
         {
-            _libraryEditMode = obj.Mode;
+            _libraryEditMode = msg.Mode;
             NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => o.EditModeVisibility);
         }
 
@@ -272,7 +272,7 @@ namespace Wpf.ViewModels
             }
         }
 
-        private void OnMyLibraryChanged(MyLibraryChangedMsg obj)
+        private void OnMyLibraryChanged(MyLibraryChangedMsg msg)
         {
             ReloadLibrary();
         }
@@ -353,7 +353,7 @@ namespace Wpf.ViewModels
         {
             // Matches the full DateTime. Items carry midnight dates built from year, month and
             // day, so a date with a time part never matches.
-            return Items.FirstOrDefault(item => item.CID == (scid) && (item.Date.CompareTo(date) == 0));
+            return Items.FirstOrDefault(item => item.CID == scid && (item.Date.CompareTo(date) == 0));
         }
 
         private void OnReadIssueCmd(object o)
@@ -391,7 +391,7 @@ namespace Wpf.ViewModels
 
 		private LibraryItem GetLibraryItemById(string id)
         {
-            return Items.FirstOrDefault(item => item.ID == (string)id);
+            return Items.FirstOrDefault(item => item.ID == id);
         }
 
         private void OnReadTopStories()

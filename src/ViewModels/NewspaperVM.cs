@@ -77,7 +77,7 @@ namespace Wpf.ViewModels
       // Keeps the full width and at most the top 80 pixels. A 120x300 cover becomes 120x80, and a
       // 120x50 one stays 120x50.
       var cropRect = new Int32Rect(0, 0, src.PixelWidth, Math.Min(THUMBNAIL_HEIGHT, src.PixelHeight));
-      var res = new System.Windows.Media.Imaging.CroppedBitmap(src, cropRect);
+      var res = new CroppedBitmap(src, cropRect);
       // A frozen bitmap can be used from a thread other than the one that created it.
       res.Freeze();
       return res;

@@ -11,7 +11,7 @@ namespace Wpf.ViewModels
 {
     public class PurchaseConfirmationVM : System.ComponentModel.INotifyPropertyChanged
     {
-        private static PurchaseConfirmationVM _instance = null;
+        private static PurchaseConfirmationVM _instance;
         private string _subscriptionPlan;
         private int _remainingFreeCredits;
         private string _additionalNewspaperPrice;
@@ -38,7 +38,7 @@ namespace Wpf.ViewModels
                 _subscriptionPlan = value;
                 // The setter has no equality check, so listeners are notified even when the same
                 // value is assigned again.
-                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => SubscriptionPlan);
+                NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => SubscriptionPlan);
             }
         }
 
@@ -52,7 +52,7 @@ namespace Wpf.ViewModels
             {
                 // Any int is stored as given; no range check is made here.
                 _remainingFreeCredits = value;
-                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => RemainingFreeCredits);
+                NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => RemainingFreeCredits);
             }
         }
 
@@ -65,7 +65,7 @@ namespace Wpf.ViewModels
             set
             {
                 _additionalNewspaperPrice = value;
-                Microsoft.SceReader.NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => AdditionalNewspaperPrice);
+                NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => AdditionalNewspaperPrice);
             }
         }
 
@@ -79,14 +79,14 @@ namespace Wpf.ViewModels
             // dialog, both with true.
             ConfirmPurchaseCmd = new RelayCommand(() =>
             {
-                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CloseDialogMsg(true, CloseDialogMsg.DialogType.NewSubscriptionConsole));
-                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CloseDialogMsg(true, CloseDialogMsg.DialogType.PurchaseRemaining));
+                Messenger.Default.Send(new CloseDialogMsg(true, CloseDialogMsg.DialogType.NewSubscriptionConsole));
+                Messenger.Default.Send(new CloseDialogMsg(true, CloseDialogMsg.DialogType.PurchaseRemaining));
             });
             // Cancel sends false and closes only the subscription console; the purchase-remaining
             // dialog gets no message.
             CancelPurchaseCmd = new RelayCommand(() =>
             {
-                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new CloseDialogMsg(false, CloseDialogMsg.DialogType.NewSubscriptionConsole));
+                Messenger.Default.Send(new CloseDialogMsg(false, CloseDialogMsg.DialogType.NewSubscriptionConsole));
             });
         }
     }

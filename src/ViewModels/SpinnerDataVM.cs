@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Linq.Expressions;
 using Microsoft.SceReader;
 
 namespace Wpf.ViewModels
@@ -19,7 +18,7 @@ namespace Wpf.ViewModels
 			set
 			{
 				_waitMessage = value;
-				NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, (Expression<System.Func<SpinnerDataVM, string>>)(o => WaitMessage));
+				NotifyPropertyChangedProvider.NotifyPropertyChanged(this, PropertyChanged, o => WaitMessage);
 			}
 		}
 

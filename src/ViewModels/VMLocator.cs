@@ -98,17 +98,17 @@ namespace Wpf.ViewModels
 
         public SettingsVM SettingsVM
         {
-            get { return  Wpf.ViewModels.SettingsVM.Instance; }
+            get { return SettingsVM.Instance; }
         }
 
         public AuthorizationDataVM AuthorizationDataVM
         {
-            get { return Wpf.ViewModels.AuthorizationDataVM.Instance; }
+            get { return AuthorizationDataVM.Instance; }
         }
 
         public PurchaseConfirmationVM PurchaseConfirmationVM
         {
-            get { return Wpf.ViewModels.PurchaseConfirmationVM.Instance; }
+            get { return PurchaseConfirmationVM.Instance; }
         }
 
         public CountriesVM CountriesVM
@@ -117,11 +117,11 @@ namespace Wpf.ViewModels
             {
                 // Built once from the factory's countries on first access. Replacing the factory
                 // later does not rebuild it.
-                if (Wpf.ViewModels.CountriesVM.Instance==null)
+                if (CountriesVM.Instance==null)
                 {
-                    Wpf.ViewModels.CountriesVM.Initialize(_factory.GetAllCountries());
+                    CountriesVM.Initialize(_factory.GetAllCountries());
                 }
-                return Wpf.ViewModels.CountriesVM.Instance; 
+                return CountriesVM.Instance; 
             }
         }
 
@@ -129,11 +129,11 @@ namespace Wpf.ViewModels
         {
             get
             {
-                if (Wpf.ViewModels.MainWindowVM.Instance == null)
+                if (MainWindowVM.Instance == null)
                 {
-                    Wpf.ViewModels.MainWindowVM.Initialize();
+                    MainWindowVM.Initialize();
                 }
-                return Wpf.ViewModels.MainWindowVM.Instance;
+                return MainWindowVM.Instance;
             }
         }
 
@@ -141,12 +141,12 @@ namespace Wpf.ViewModels
         {
             get 
             {
-                if (Wpf.Reading.DataFeedVM.Instance == null)
+                if (DataFeedVM.Instance == null)
                 {
-                    Wpf.Reading.DataFeedVM.Initialize();
+                    DataFeedVM.Initialize();
                 }
 
-                return Wpf.Reading.DataFeedVM.Instance; 
+                return DataFeedVM.Instance; 
             }
         }
 
@@ -154,12 +154,12 @@ namespace Wpf.ViewModels
         {
             get
             {
-                if (Wpf.ViewModels.LanguagesVM.Instance == null)
+                if (LanguagesVM.Instance == null)
                 {
                     // Same as CountriesVM: the language list is read once, on first access.
-                    Wpf.ViewModels.LanguagesVM.Initialize(_factory.GetAllLanguages());
+                    LanguagesVM.Initialize(_factory.GetAllLanguages());
                 }
-                return Wpf.ViewModels.LanguagesVM.Instance;
+                return LanguagesVM.Instance;
             }
         }
         #endregion
