@@ -18,26 +18,25 @@ namespace Wpf.MyLibrary
     /// <summary>
     /// IssueCoverView
     /// </summary>
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public partial class IssueCoverView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+    public partial class IssueCoverView : System.Windows.Controls.UserControl
     {
         /// <summary>
         /// BitmapSourceProperty
         /// </summary>
-        public static DependencyProperty BitmapSourceProperty = DependencyProperty.Register("BitmapSource", typeof(ImageSource), typeof(IssueCoverView), new PropertyMetadata(new PropertyChangedCallback(IssueCoverView.OnImageSourceSet)));
+        public static DependencyProperty BitmapSourceProperty = DependencyProperty.Register("BitmapSource", typeof(ImageSource), typeof(IssueCoverView), new PropertyMetadata(OnImageSourceSet));
 
         private static void OnImageSourceSet(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             if(e.NewValue == null) {
                 return;
             }
             
-            BitmapSource b = (BitmapSource)e.NewValue;
+            BitmapSource bitmap = (BitmapSource)e.NewValue;
             Image image = ((IssueCoverView)d)._img;
 
-            image.Width = ScreenDPIResolver.PixToDevIndPix(b.PixelWidth);
-            image.Height = ScreenDPIResolver.PixToDevIndPix(b.PixelHeight);
+            image.Width = ScreenDPIResolver.PixToDevIndPix(bitmap.PixelWidth);
+            image.Height = ScreenDPIResolver.PixToDevIndPix(bitmap.PixelHeight);
 
-            ((IssueCoverView)d)._img.Source = b;
+            ((IssueCoverView)d)._img.Source = bitmap;
         }
 
         public ImageSource BitmapSource {

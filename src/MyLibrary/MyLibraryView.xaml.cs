@@ -34,13 +34,13 @@ namespace Wpf.MyLibrary
             Messenger.Default.Send(new CloseSplashScreenMsg());
         }
 
-        private void OnScreenOrientationChanged(ScreenOrientationChangedMsg obj)
+        private void OnScreenOrientationChanged(ScreenOrientationChangedMsg msg)
         {
             // A work area wider than tall counts as landscape. Equal sides count as portrait.
             _topStoriesBtn.Margin = SystemParameters.WorkArea.Width > SystemParameters.WorkArea.Height ? _landscapeMargin : _portraitMargin;
         }
 
-        private void OnOpenIssueViewer(OpenIssueViewerMsg obj)
+        private void OnOpenIssueViewer(OpenIssueViewerMsg msg)
         {
             _issuesPanel.Visibility = Visibility.Visible;
         }

@@ -16,8 +16,7 @@ namespace Wpf.MyLibrary
     /// <summary>
     /// MyNewspapersView
     /// </summary>
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public partial class MyNewspapersView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+    public partial class MyNewspapersView : System.Windows.Controls.UserControl
     {
         /// <summary>
         /// MyNewspapersView

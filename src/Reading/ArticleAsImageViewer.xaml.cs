@@ -243,8 +243,7 @@ namespace Wpf.Reading
 
         private void SetRenderTransform(double position)
         {
-            var translateTransform = (TranslateTransform) this._imagesCanvas.RenderTransform;
-            translateTransform.X = ScreenDPIResolver.RoundToPixels(position);
+            ((TranslateTransform) this._imagesCanvas.RenderTransform).X = ScreenDPIResolver.RoundToPixels(position);
         }
 
         /// <summary>
@@ -788,8 +787,7 @@ namespace Wpf.Reading
         /// </summary>
         private void ViewerSwipe(object sender, SwipeEventArgs e)
         {
-            double deltaX = e.Delta.Translation.X;
-            ((TranslateTransform) this._imagesCanvas.RenderTransform).X += deltaX;
+            ((TranslateTransform) this._imagesCanvas.RenderTransform).X += e.Delta.Translation.X;
         }
 
         private static void ViewerDoubleTap(object sender, DoubleTapEventArgs e)

@@ -1,14 +1,10 @@
-#pragma warning disable 1591
-
 namespace Wpf.Reading {
     
     
     /// <summary>
     /// BottomNavigator
     /// </summary>
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    public partial class BottomNavigator : global::System.Windows.Controls.UserControl, 
-        global::System.Windows.Markup.IComponentConnector {
+    public partial class BottomNavigator : global::System.Windows.Controls.UserControl {
         
         public double Height {
             get {
@@ -19,7 +15,6 @@ namespace Wpf.Reading {
         /// <summary>
         /// Constructor for BottomNavigator
         /// </summary>
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
         public BottomNavigator() {
             this.InitializeComponent();
             _ctrl.Height = Microsoft.SceReader.ScreenDPIResolver.PixToDevIndPix(_ctrl.Height);

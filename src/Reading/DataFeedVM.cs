@@ -72,8 +72,7 @@ namespace Wpf.Reading
       var converter = Microsoft.SceReader.ServiceProvider.ConverterManager.GetConverter(
           typeof(XPathDocument), typeof(DataFeedContent));
 
-      string baseUri = SceReaderSettings.DataFeedUri.LocalPath;
-      return converter.Convert(document, typeof(DataFeedContent), baseUri, System.Globalization.CultureInfo.InvariantCulture) as DataFeedContent;
+      return converter.Convert(document, typeof(DataFeedContent), SceReaderSettings.DataFeedUri.LocalPath, System.Globalization.CultureInfo.InvariantCulture) as DataFeedContent;
     }
 
     public void DisplayIssue(string issueId)
@@ -141,23 +140,20 @@ namespace Wpf.Reading
 
     private static DataFeedContent GetDataFeedContent(string issueId)
     {
-      bool localResourceExists = File.Exists(SceReaderSettings.DataFeedUri.LocalPath);
-
       // A missing file gives null content rather than an exception.
-      if (!localResourceExists) return null;
+      if (!File.Exists(SceReaderSettings.DataFeedUri.LocalPath)) return null;
       XPathDocument document;
       using (Stream stream = new FileStream(SceReaderSettings.DataFeedUri.LocalPath, FileMode.Open))
       {
-        var nt = new NameTable();
         // With no resolver, external resources referenced by the file are not fetched.
-        var xrs = new XmlReaderSettings
+        var readerSettings = new XmlReaderSettings
         {
           ProhibitDtd = false,
           XmlResolver = null,
-          NameTable = nt
+          NameTable = new NameTable()
         };
 
-        using (XmlReader xmlReader = XmlReader.Create(stream, xrs))
+        using (XmlReader xmlReader = XmlReader.Create(stream, readerSettings))
         {
           document = new XPathDocument(xmlReader);
         }

@@ -73,11 +73,11 @@ namespace Wpf.Reading
 			_sectionViewVertical.Visibility = landscape ? Visibility.Collapsed : Visibility.Visible;
 		}
 
-		private void DoubleTapOnSectionView(DoubleTapMsg obj)
+		private void DoubleTapOnSectionView(DoubleTapMsg msg)
 		{
 			this.RaiseEvent(new DoubleTapEventArgs(
 				DoubleTapEvent,
-				obj.Point));
+				msg.Point));
 		}
 
 		public StoriesDisplayContext GetDisplayContext(ViewType viewType)
@@ -101,11 +101,11 @@ namespace Wpf.Reading
 			remove { RemoveHandler(DoubleTapEvent, value); }
 		}
 
-		private void TapOnSectionView(TapMsg obj)
+		private void TapOnSectionView(TapMsg msg)
 		{
 			this.RaiseEvent(new TapEventArgs(
 				TapEvent,
-				obj.Point));
+				msg.Point));
 		}
 
 		/// <param name="id">Issue ID</param>
@@ -132,18 +132,18 @@ namespace Wpf.Reading
 		/// </summary>
 		public static int GetSectionIndexByPageNumber(int pageIndex)
 		{
-			var dfc = ViewManager().DataFeedContent;
-			if (dfc == null)
+			var dataFeedContent = ViewManager().DataFeedContent;
+			if (dataFeedContent == null)
 			{
 				return -1;
 			}
-			var scol = ViewManager().DataFeedContent.Sections;
-			if (scol == null)
+			var sections = ViewManager().DataFeedContent.Sections;
+			if (sections == null)
 			{
 				return -1;
 			}
 
-			var section = (from dfs in scol.Cast<NdSection>() from page in dfs.PageList where page.PageIndex == pageIndex select dfs).FirstOrDefault();
+			var section = (from candidate in sections.Cast<NdSection>() from page in candidate.PageList where page.PageIndex == pageIndex select candidate).FirstOrDefault();
 
 			return section == null ? -1 : section.Index;
 		}

@@ -17,8 +17,7 @@ namespace Wpf.Reading
 		{
 			get
 			{
-				ArticleAsImageViewer aiv = ArticleAsImageViewer.FindAncestorByType< ArticleAsImageViewer >( this );
-				return aiv.ActualColumnWidthWithGap;
+				return ArticleAsImageViewer.FindAncestorByType< ArticleAsImageViewer >( this ).ActualColumnWidthWithGap;
 			}
 		}
 

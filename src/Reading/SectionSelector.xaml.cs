@@ -23,7 +23,7 @@ namespace Wpf.Reading
             Messenger.Default.Register<ExtSectionChangedMsg>(this, SyncSelector);
             // A section opens only on mouse up, so setting SelectedIndex from code never
             // navigates.
-            _sections.MouseUp += new MouseButtonEventHandler((sender, args) => SwitchToSelectedSection());
+            _sections.MouseUp += (sender, args) => SwitchToSelectedSection();
             LayoutUpdated += SectionSelectorLayoutUpdated;
         }
 
@@ -54,11 +54,11 @@ namespace Wpf.Reading
             ViewManager.NavigationCommands.NavigateToSectionCommand.Execute(section);
         }
 
-        private void SyncSelector(ExtSectionChangedMsg obj)
+        private void SyncSelector(ExtSectionChangedMsg msg)
         {
-            if (_sections.SelectedIndex != obj.SectionId)
+            if (_sections.SelectedIndex != msg.SectionId)
             {
-                NavigatedToSection(obj.SectionId);
+                NavigatedToSection(msg.SectionId);
             }
         }
 
@@ -122,11 +122,11 @@ namespace Wpf.Reading
         /// <summary>
         /// Depth-first search returning the first match, or null when there is none.
         /// </summary>
-        private static T FindVisualChild<T>(DependencyObject obj) where T : DependencyObject
+        private static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
         {
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
-                DependencyObject child = VisualTreeHelper.GetChild(obj, i);
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
                 if (child is T)
                     return ((T)child);
                 child = FindVisualChild<T>(child);

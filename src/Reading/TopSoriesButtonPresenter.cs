@@ -11,27 +11,26 @@ namespace Wpf.Reading
         private const string TopStoryButtonImagesFolder = "cache";
         private const string TopStoryButtonImage = "TopStoriesButton.png";
 
-        private readonly string _topStoriesImagesPath;
+        private readonly string _topStoriesButtonImagePath;
 
         public TopSoriesButtonPresenter(string basePath)
         {
-            _topStoriesImagesPath = Path.Combine(basePath, TopStoryButtonImagesFolder, TopStoryButtonImage);
+            _topStoriesButtonImagePath = Path.Combine(basePath, TopStoryButtonImagesFolder, TopStoryButtonImage);
             // Reuse an image left from an earlier run, or null if none exists.
-            VMLocator.Instance.MyLibraryVM.TopStoriesButtonImagePath = File.Exists(_topStoriesImagesPath) ? _topStoriesImagesPath : null;
+            VMLocator.Instance.MyLibraryVM.TopStoriesButtonImagePath = File.Exists(_topStoriesButtonImagePath) ? _topStoriesButtonImagePath : null;
             Messenger.Default.Register<TopStoriesButtonImageReadyMsg>(this, OnTopStoriesButtonImageReady);
         }
 
         private void OnTopStoriesButtonImageReady(TopStoriesButtonImageReadyMsg msg)
         {
             // Remove the old image before the new snapshot is copied to the same path.
-            if (File.Exists(_topStoriesImagesPath))
-                File.Delete(_topStoriesImagesPath);
+            if (File.Exists(_topStoriesButtonImagePath))
+                File.Delete(_topStoriesButtonImagePath);
 
-            LocalIssueStorage localIssueStorage = new LocalIssueStorage(msg.SnapshotId.IssueId);
-            localIssueStorage.CopySnapshot(msg.SnapshotId, msg.FileNumber, _topStoriesImagesPath);
+            new LocalIssueStorage(msg.SnapshotId.IssueId).CopySnapshot(msg.SnapshotId, msg.FileNumber, _topStoriesButtonImagePath);
 
             // Set only after the copy, so the path points at the new file.
-            VMLocator.Instance.MyLibraryVM.TopStoriesButtonImagePath = _topStoriesImagesPath;
+            VMLocator.Instance.MyLibraryVM.TopStoriesButtonImagePath = _topStoriesButtonImagePath;
         }
     }
 }

@@ -15,8 +15,7 @@ namespace Wpf.Settings
     /// <summary>
     /// About
     /// </summary>
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public partial class About : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+    public partial class About : System.Windows.Controls.UserControl
     {
         public About()
         {

@@ -16,8 +16,7 @@ namespace Wpf.Settings
     /// <summary>
     /// Updates
     /// </summary>
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public partial class Updates : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+    public partial class Updates : System.Windows.Controls.UserControl
     {
         /// <summary>
         /// Updates

@@ -32,7 +32,7 @@ namespace Wpf.Reading.Controls {
         public static readonly DependencyProperty IsVerticalProperty = DependencyProperty.Register("IsVertical",
            typeof(bool), typeof(SectionAsImageViewer),
            new FrameworkPropertyMetadata(false));
-        public static readonly DependencyProperty ProcessIdProperty = DependencyProperty.Register("ProcessId",
+        public static readonly DependencyProperty ViewTypeIdProperty = DependencyProperty.Register("ViewTypeId",
            typeof(ViewType), typeof(SectionAsImageViewer),
            new FrameworkPropertyMetadata(default(ViewType)));
 
@@ -62,47 +62,47 @@ namespace Wpf.Reading.Controls {
         public event PropertyChangedEventHandler PropertyChanged;
 
         public ViewType ViewTypeId {
-            get { return (ViewType)GetValue(ProcessIdProperty); }
-            set { SetValue(ProcessIdProperty, value); }
+            get { return (ViewType)GetValue(ViewTypeIdProperty); }
+            set { SetValue(ViewTypeIdProperty, value); }
         }
 
-        public new event TapDelegateHolder.TapEventHandler Tap {
+        public event TapDelegateHolder.TapEventHandler Tap {
             add { AddHandler(TapEvent, value); }
             remove { RemoveHandler(TapEvent, value); }
         }
-        public new event TapDelegateHolder.SwipeEventHandler Swipe {
+        public event TapDelegateHolder.SwipeEventHandler Swipe {
             add { AddHandler(SwipeEvent, value); }
             remove { RemoveHandler(SwipeEvent, value); }
         }
-        public new event TapDelegateHolder.DoubleClickEventHandler DoubleClick {
+        public event TapDelegateHolder.DoubleClickEventHandler DoubleClick {
             add { AddHandler(DoubleClickEvent, value); }
             remove { RemoveHandler(DoubleClickEvent, value); }
         }
-        public new event TapDelegateHolder.ClickEventHandler Click {
+        public event TapDelegateHolder.ClickEventHandler Click {
             add { AddHandler(ClickEvent, value); }
             remove { RemoveHandler(ClickEvent, value); }
         }
-        public new RoutedEvent NonStaticCompletedEvent { get { return CompletedEvent; } }
+        public RoutedEvent NonStaticCompletedEvent { get { return CompletedEvent; } }
 
-        public new event TapDelegateHolder.DoubleTapEventHandler DoubleTap {
+        public event TapDelegateHolder.DoubleTapEventHandler DoubleTap {
             add { AddHandler(DoubleTapEvent, value); }
             remove { RemoveHandler(DoubleTapEvent, value); }
         }
-        public new event TapDelegateHolder.InertiaEventHandler Inertia {
+        public event TapDelegateHolder.InertiaEventHandler Inertia {
             add { AddHandler(InertiaEvent, value); }
             remove { RemoveHandler(InertiaEvent, value); }
         }
-        public new event TapDelegateHolder.CompletedEventHandler Completed {
+        public event TapDelegateHolder.CompletedEventHandler Completed {
             add { AddHandler(CompletedEvent, value); }
             remove { RemoveHandler(CompletedEvent, value); }
         }
 
-        public new RoutedEvent NonStaticTapEvent { get { return TapEvent; } }
-        public new RoutedEvent NonStaticDoubleTapEvent { get { return DoubleTapEvent; } }
-        public new RoutedEvent NonStaticSwipeEvent { get { return SwipeEvent; } }
-        public new RoutedEvent NonStaticDoubleClickEvent { get { return DoubleClickEvent; } }
-        public new RoutedEvent NonStaticClickEvent { get { return ClickEvent; } }
-        public new RoutedEvent NonStaticInertiaEvent { get { return InertiaEvent; } }
+        public RoutedEvent NonStaticTapEvent { get { return TapEvent; } }
+        public RoutedEvent NonStaticDoubleTapEvent { get { return DoubleTapEvent; } }
+        public RoutedEvent NonStaticSwipeEvent { get { return SwipeEvent; } }
+        public RoutedEvent NonStaticDoubleClickEvent { get { return DoubleClickEvent; } }
+        public RoutedEvent NonStaticClickEvent { get { return ClickEvent; } }
+        public RoutedEvent NonStaticInertiaEvent { get { return InertiaEvent; } }
 
         public SectionCollection Sections {
             get { return (SectionCollection)GetValue(SectionsProperty); }
@@ -120,8 +120,7 @@ namespace Wpf.Reading.Controls {
         }
 
         private void ViewerTap(object sender, TapEventArgs e) {
-            Point clickPosition = e.Position;
-            OpenArticleView(clickPosition);
+            OpenArticleView(e.Position);
         }
 
         private void ViewerSwipe(object sender, SwipeEventArgs e) {
@@ -136,13 +135,11 @@ namespace Wpf.Reading.Controls {
         }
 
         private void ViewerCompleted(object sender, CompletedEventArgs e) {
-            double deltaX = e.TotalManipulation.Translation.X;
-            ScrollViewOffset(false, deltaX);
+            ScrollViewOffset(false, e.TotalManipulation.Translation.X);
         }
 
         private void ViewerInertia(object sender, InertiaEventArgs e) {
-            double deltaX = e.TotalManipulation.Translation.X;
-            ScrollViewOffset(true, deltaX);
+            ScrollViewOffset(true, e.TotalManipulation.Translation.X);
         }
 
         private IndexSnapshotId GetUniqueId(int sectionIndex, string issueId) {
@@ -165,7 +162,7 @@ namespace Wpf.Reading.Controls {
             if (Sections != null) { 
                 foreach (Section currSection in Sections) {
                     IndexSnapshotId currSectionSnapshotId = GetUniqueId(currSection);
-                    var storyContainer = new Grid();
+                    var sectionContainer = new Grid();
                     // Width and height are fixed when the image is built. Changing IsVertical
                     // later does not resize existing images or their offsets.
                     var imageControl = new Image {
@@ -179,13 +176,13 @@ namespace Wpf.Reading.Controls {
                     };
                     // The spinner is added first so the image, drawn above it, covers it once a
                     // snapshot is loaded.
-                    storyContainer.Children.Add(GetSpinner());
-                    storyContainer.Children.Add(imageControl);
+                    sectionContainer.Children.Add(GetSpinner());
+                    sectionContainer.Children.Add(imageControl);
                     _imageControlList.Add(imageControl);
                     // Add throws if two sections share the same Index and IssueId under the
                     // current ViewTypeId.
                     _snapshotDisplayControls.Add(currSectionSnapshotId, imageControl);
-                    _imagesPanel.Children.Add(storyContainer);
+                    _imagesPanel.Children.Add(sectionContainer);
                 }
             }
         }
@@ -195,8 +192,7 @@ namespace Wpf.Reading.Controls {
         private double GetWidth() { return !IsVertical ? ScreenDimensions_.Instance.HorizontalWidth : ScreenDimensions_.Instance.VerticalWidth; }
 
         private static UIElement GetSpinner() {
-            var spinner = new Spinner { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
-            return spinner;
+            return new Spinner { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
         }
 
         private static void OnSectionsChanged(DependencyObject element, DependencyPropertyChangedEventArgs e) {
@@ -234,10 +230,9 @@ namespace Wpf.Reading.Controls {
             // part of the key, so it must be set before Sections for the images to match.
             if (!_snapshotDisplayControls.ContainsKey(msg.IndexSnapshotId)) return;
             Image imageControlToLoad = _snapshotDisplayControls[msg.IndexSnapshotId];
-            LocalIssueStorage storage = new LocalIssueStorage(msg.IndexSnapshotId.IssueId);
             // The snapshot is loaded into the image from the local storage of the issue named in
             // the id.
-            storage.LoadSnapshot(imageControlToLoad, msg.IndexSnapshotId, msg.FileNumber);
+            new LocalIssueStorage(msg.IndexSnapshotId.IssueId).LoadSnapshot(imageControlToLoad, msg.IndexSnapshotId, msg.FileNumber);
             InvalidateVisual();
         }
 
@@ -287,8 +282,7 @@ namespace Wpf.Reading.Controls {
                 _scrollViewer.ScrollToHorizontalOffset(0);
                 _currentHorizontalOffset = 0;
             } else {
-                double sectionOffset = GetSectionOffset(sectionIndex);
-                _currentHorizontalOffset = sectionOffset;
+                _currentHorizontalOffset = GetSectionOffset(sectionIndex);
                 _scrollViewer.ScrollToHorizontalOffset(_currentHorizontalOffset);
             }
             _currSectionIndex = sectionIndex;

@@ -21,10 +21,10 @@ namespace Wpf.Reading.Controls
 
         private static void OnStoryChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var oa = d as TopStoryArticleIssueButton;
-            if (oa != null)
+            var button = d as TopStoryArticleIssueButton;
+            if (button != null)
             {
-                oa.OnStoryChanged(e.OldValue as NdStory, e.NewValue as NdStory);
+                button.OnStoryChanged(e.OldValue as NdStory, e.NewValue as NdStory);
             }
         }
 
