@@ -168,8 +168,7 @@ namespace Wpf.ImageWall
           if (filename == null)
             return;
 
-          // The issue id is the part of the file name before its first underscore.
-          IssueSelected(this, new IssueSelectedEventArgs(filename.Substring(0, filename.IndexOf("_"))));
+          IssueSelected(this, new IssueSelectedEventArgs(ImageCache.GetCidFromFilename(filename)));
         }
       }
       else
