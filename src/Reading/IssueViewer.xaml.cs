@@ -137,7 +137,7 @@ namespace Wpf.Reading
 			{
 				return -1;
 			}
-			var sections = ViewManager().DataFeedContent.Sections;
+			var sections = dataFeedContent.Sections;
 			if (sections == null)
 			{
 				return -1;
